@@ -1,0 +1,35 @@
+using System;
+
+namespace PrileTia.Servicios.Web.Rest.AuthServer.DTOs
+{
+    public class AuthorizationCode
+    {
+        public virtual string Id { get; set; }
+
+        public virtual string ClientId { get; set; }
+
+        public virtual DateTime IssuedUtc { get; set; }
+
+        public virtual DateTime ExpiresUtc { get; set; }
+
+        public virtual string ProtectedTicket { get; set; }
+
+
+        public override bool Equals(Object obj)
+        {
+            if (obj == null) return false;
+
+            AuthorizationCode p = obj as AuthorizationCode;
+
+            if ((object)p == null) return false;
+
+            if (this.Id == p.Id) return true;
+
+            return false;
+        }
+        public override int GetHashCode()
+        {
+            return (Id).GetHashCode();
+        }
+    }
+}
