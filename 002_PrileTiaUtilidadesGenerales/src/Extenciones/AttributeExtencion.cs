@@ -74,7 +74,7 @@ namespace PrileTia.Utilidades.Generales.Extenciones
         /// <param name="Tattr">Nombre del attr a buscar en la clase @T</param>
         /// /// <param name="binding">Indica si se desea retornar en la llave del diccionario el PropertyInfo.Name de la clase T </param>
         /// <returns>Retorna la property de la clase T y el valor del Atributo @Tattr</returns>
-        public static List<KeyValuePair<PropertyInfo, string>> GetValoresCustumAttributosInfo(System.Type Tin, System.Type Tattr, bool bindingPropiedad)
+        public static List<KeyValuePair<PropertyInfo, string>> GetValoresCustumAttributosInfo(this System.Type Tin, System.Type Tattr, bool bindingPropiedad = true)
         {
             List<KeyValuePair<PropertyInfo, string>> valoresNombre = new List<KeyValuePair<PropertyInfo, string>>();
 

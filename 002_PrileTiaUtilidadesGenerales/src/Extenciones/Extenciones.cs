@@ -59,7 +59,7 @@ namespace PrileTia.Utilidades.Generales.Extenciones
         /// </summary>
         /// <param name="expression"></param>
         /// <returns></returns>
-        public static string GetName(Expression<Func<object>> expression)
+        public static string GetName(this Expression<Func<object>> expression)
         {
             string nombreCampo = string.Empty;
 

@@ -1,0 +1,9 @@
+namespace PrileTia.Utilidades.AdminLog
+{
+    /// <summary>
+    /// Logger category for error entries: used as typeof(ERROR).
+    /// </summary>
+    public class ERROR
+    {
+    }
+}
