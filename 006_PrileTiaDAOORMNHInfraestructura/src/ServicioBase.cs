@@ -38,7 +38,7 @@ namespace PrileTia.DAO.
         {
             _reps.ForEach(field =>
             {
-                _FieldInfo a=(_FieldInfo)field;
+                FieldInfo a = (FieldInfo)field;
                 // Each field's declared type needs a public parameterless constructor, because it
                 // is created through Activator.
                 IRepositorio? rep = Activator.CreateInstance(a.FieldType) as IRepositorio;
@@ -57,7 +57,7 @@ namespace PrileTia.DAO.
                     // the disposed flag makes later calls do nothing.
                     _reps.ForEach(field =>
                     {
-                        _FieldInfo a = (_FieldInfo)field;
+                        FieldInfo a = (FieldInfo)field;
                         Repositorio rep = a.GetValue(this) as Repositorio;
                         rep.Dispose();
                     });

@@ -112,7 +112,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             // finding an existing entry.
             RepositorioElement rep = (from c in SingletonProvider<ConfiguracionSingleton>.Instance.listadoConfiguracionRepositorios 
                                       where c.connectionString == cnString select c).FirstOrDefault();
-            RepositorioElement r = null;
+            RepositorioElement r = rep;
             if (rep == null)
             {
                 r = new RepositorioElement { Name = nombre, connectionString = cnString };
@@ -134,7 +134,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             // plays a part in finding an existing entry.
             RepositorioElement rep = (from c in SingletonProvider<ConfiguracionSingleton>.Instance.listadoConfiguracionRepositorios 
                                       where c.connectionString == cnString select c).FirstOrDefault();
-            RepositorioElement r = null;
+            RepositorioElement r = rep;
             if (rep == null)
             {
                 r = new RepositorioElement { Name = nombre, connectionString = cnString, factoryBD = factory };
@@ -155,7 +155,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             // The lookup compares only the connection string, so neither the name nor the provider
             // name plays a part in finding an existing entry.
             RepositorioElement rep = (from c in SingletonProvider<ConfiguracionSingleton>.Instance.listadoConfiguracionRepositorios where c.connectionString == cnString select c).FirstOrDefault();
-            RepositorioElement r = null;
+            RepositorioElement r = rep;
             if (rep == null)
             {
                 r = new RepositorioElement { Name = nombre, connectionString = cnString, providerInvariantName = providerInvariantName };

@@ -217,6 +217,10 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         /// </summary>
         private IDbCommand ConfigurarComando(string ssql)
         {
+            // An NHibernate repository runs its commands on the connection of its session.
+            if (this is IRepositorioNHibernate repositorioNHibernate)
+                this.conexion = repositorioNHibernate.Session.Connection;
+
             if (this.conexion == null)
                 return null;
 

@@ -39,9 +39,9 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         {
             _repositorio.Session.Update(registro);
             // Flush must come before Evict; an entity evicted while its change is still pending
-            // would leave that change unwritten.
+            // would leave that change unwritten, so without a flush it stays in the session.
             if (flush) _repositorio.Flush();
-            _repositorio.Evict(registro);
+            if (flush) _repositorio.Evict(registro);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         {
             _repositorio.Session.Delete(registro);
             if (flush) _repositorio.Flush();
-            _repositorio.Evict(registro);
+            if (flush) _repositorio.Evict(registro);
         }
 
         public bool Exists(Expression<Func<T, bool>> filtro)
@@ -116,7 +116,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         {
             _repositorio.Session.Save(registro);
             if (flush) _repositorio.Flush();
-            _repositorio.Evict(registro);
+            if (flush) _repositorio.Evict(registro);
         }
 
         public void InsertarOrActualizar(List<T> registros)
@@ -137,7 +137,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         {
             _repositorio.Session.SaveOrUpdate(registro);
             if (flush) _repositorio.Flush();
-            _repositorio.Evict(registro);
+            if (flush) _repositorio.Evict(registro);
         }
 
         public T QueryFirstOrDefault(string sql, object parametros)

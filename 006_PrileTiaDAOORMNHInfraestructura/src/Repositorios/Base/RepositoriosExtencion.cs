@@ -1,13 +1,13 @@
 using PrileTia.DAO.ORM.NH.Infraestructura.ArchivoConfig;
 using PrileTia.DAO.ORM.NH.Infraestructura.Constantes;
 using PrileTia.DAO.ORM.NH.Infraestructura.ConfigMappingORM;
-using PrileTia.DAO.ORM.NH.Infraestructura.ArchivoConfig.Base;
 using PrileTia.Utilidades.Generales.Patterns;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using PrileTia.Utilidades.Generales.Atributos;
 using NHibernate.Criterion;
+using NHibernate.Type;
 using System.Linq;
 using NHibernate;
 using PrileTia.Utilidades.Generales.Extenciones;
@@ -73,7 +73,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             SingletonProvider<PrileTia.DAO.ORM.NH.Infraestructura.ConfigMappingORM.ConfigCnxOrm>.Instance.LimpiarCache();
         }
 
-        public static void CargarRepositorio(IRepositorio repositorio, bool cargarReposAux = true)
+        public static void CargarRepositorio(this IRepositorio repositorio, bool cargarReposAux = true)
         {
             repositorio.AbrirConexionBD();
             if (cargarReposAux)
@@ -160,14 +160,13 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         /// </summary>
         /// <param name="valor"></param>
         /// <returns></returns>
-        public static object SetTipoDatoHibernate(Type tipo, ref bool isCaracter, ref bool isDate)
+        public static IType SetTipoDatoHibernate(this Type tipo, out bool isCaracter, out bool isDate)
         {
-            // Interface types cannot be instantiated, so they return null and leave the ref flags
-            // untouched.
+            // Interface types cannot be instantiated, so they return null with both flags false.
+            isCaracter = false;
+            isDate = false;
             if (!tipo.IsInterface)// no es una coleccion???
             {
-                isCaracter = false;
-                isDate = false;
                 object o;
                 // A sample instance is created so that type checks can run against a value. string
                 // is special-cased because it has no parameterless constructor.
@@ -183,7 +182,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
                         o = Activator.CreateInstance(tipo);
                 }
 
-                object retorno;
+                IType retorno;
                 //Tipo Numerico en SQL
                 if (o is Int16 || o is Int32 || o is short)
                 {
@@ -274,7 +273,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             var isCaracter = false;
             var isDate = false;
             //--> tipo de dato hibernate
-            var tipoHibernate = SetTipoDatoHibernate(tipoValor.Key, ref isCaracter, ref isDate);
+            var tipoHibernate = SetTipoDatoHibernate(tipoValor.Key, out isCaracter, out isDate);
 
             // The type flags are computed before this null check, but they are not needed when the
             // value is null.

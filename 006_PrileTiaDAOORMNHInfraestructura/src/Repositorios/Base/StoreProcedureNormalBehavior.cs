@@ -35,7 +35,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
                     // The attribute value is a comma-separated list. A third item of OUTPUT or
                     // OUT, case-insensitive, marks an output parameter.
                     string[] arrParamsLlamadaSP = sq.Value.Split(new char[] { ',' });
-                    if ((arrParamsLlamadaSP).Count() > 1 && (arrParamsLlamadaSP[2].ToUpper() == "OUTPUT" || arrParamsLlamadaSP[2].ToUpper() == "OUT"))
+                    if ((arrParamsLlamadaSP).Count() > 2 && (arrParamsLlamadaSP[2].ToUpper() == "OUTPUT" || arrParamsLlamadaSP[2].ToUpper() == "OUT"))
                     {
                         // Output parameters only get their text written into the call. They are
                         // not added to the parameter list, so no value is bound for them.
