@@ -66,14 +66,14 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer
         public User FindUserName(string v)
         {
             var user = _manager_user.FindByName(v);
-            return user != null && user.LockoutEnabled == false ? user : null;
+            return user != null && user.LockoutEnabled == 0 ? user : null;
         }
 
         public AppClient FindAppClient(string clientId, string clientSecret, string userName)
         {
-            User user = new User() { UserName = userName };
+            User user = _repositorioAuthRest.GetUser(userName);
 
-            AppClient client = _repositorioAuthRest.GetAppUsuario(user) ;
+            AppClient client = _repositorioAuthRest.GetAppUsuarioNombre(user) ;
 
             if (client.Id != clientId || client.Secret != clientSecret || client.iActive == 0)
                 return null;

@@ -1,4 +1,3 @@
-using PrileTia.Servicios.Web.Rest.AuthServer.CustomProvider;
 using PrileTia.Servicios.Web.Rest.AuthServer.DTOs.Attributos;
 using System;
 using Microsoft.AspNet.Identity;

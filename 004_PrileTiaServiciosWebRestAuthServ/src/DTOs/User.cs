@@ -4,7 +4,6 @@ using Microsoft.AspNet.Identity;
 
 namespace PrileTia.Servicios.Web.Rest.AuthServer.DTOs
 {
-    using PrileTia.Servicios.Web.Rest.AuthServer.CustomProvider;
 
     // Add profile data for application users by adding properties to the User class
     public class User : IUser

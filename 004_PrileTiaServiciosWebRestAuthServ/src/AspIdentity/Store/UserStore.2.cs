@@ -484,7 +484,7 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.AspIdentity.Store
                     // SingleOrDefault returns null with no link and throws if a user has more than
                     // one client link, so the one-client rule is enforced on read.
                     return (from c in _cnx.UsuarioAppCliente.GetList(c => c.UserId == user.Id)
-                            select c.ClientId).SingleOrDefault();
+                            select _cnx.AppClientes.GetById(c.ClientId).Name).SingleOrDefault();
 
                 }
                 return null;

@@ -100,6 +100,15 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DAO.Repositorios
 
             return appclient;
         }
+        public UserAppClient GetAppUsuarioAll(User user)
+        {
+            var appclient = (from a in Session.Query<UserAppClient>()
+                             join b in Session.Query<AppClient>() on a.ClientId equals b.Id
+                             where a.UserId == user.Id
+                             select a).FirstOrDefault();
+
+            return appclient;
+        }
         public List<User> FindAppUsers(AppClient appClient)
         {
             return (from UserssAppClients in Session.Query<UserAppClient>()

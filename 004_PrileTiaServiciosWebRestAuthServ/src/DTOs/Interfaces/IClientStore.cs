@@ -21,4 +21,11 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DTOs.Interfaces
 
         Task UpdateAsync(TClient client);
     }
+
+    /// <summary>
+    /// Client store keyed by string ids.
+    /// </summary>
+    public interface IClientStore<TClient> : IClientStore<TClient, string> where TClient : IClient<string>
+    {
+    }
 }

@@ -1,0 +1,87 @@
+-- Tables of the auth service (004) on MariaDB, as its FluentNHibernate mappings name them.
+CREATE TABLE IF NOT EXISTS Clients (
+  Id VARCHAR(128) PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  Secret VARCHAR(256),
+  ApplicationType INT NOT NULL DEFAULT 0,
+  Active INT NOT NULL DEFAULT 1,
+  AllowedOrigin VARCHAR(100),
+  AllowFlowCode INT NOT NULL DEFAULT 0,
+  AllowFlowPassword INT NOT NULL DEFAULT 0,
+  RefreshTokenLifeTime INT,
+  AccessTokeLifeTime INT,
+  AuthCodeLifeTime INT,
+  AllowRefreshToken INT,
+  uriExternal VARCHAR(500),
+  requiereStateCode INT NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS AuthorizationCodes (
+  Id VARCHAR(128) PRIMARY KEY,
+  ClientId VARCHAR(128),
+  IssuedUtc DATETIME NOT NULL,
+  ExpiresUtc DATETIME NOT NULL,
+  ProtectedTicket TEXT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS RefreshTokens (
+  Id VARCHAR(128) PRIMARY KEY,
+  Subject VARCHAR(100) NOT NULL,
+  ClientId VARCHAR(128) NOT NULL,
+  IssuedUtc DATETIME NOT NULL,
+  ExpiresUtc DATETIME NOT NULL,
+  ProtectedTicket TEXT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS AspNetRoles (
+  Id VARCHAR(128) PRIMARY KEY,
+  Name VARCHAR(256) NOT NULL UNIQUE
+);
+CREATE TABLE IF NOT EXISTS AspNetUsers (
+  Id VARCHAR(128) PRIMARY KEY,
+  UserName VARCHAR(256) NOT NULL UNIQUE,
+  PasswordHash TEXT,
+  SecurityStamp TEXT,
+  ResetToken INT NOT NULL DEFAULT 0,
+  EmailConfirmed INT NOT NULL DEFAULT 0,
+  PhoneNumberConfirmed INT NOT NULL DEFAULT 0,
+  TwoFactorEnabled INT NOT NULL DEFAULT 0,
+  LockoutEnabled INT NOT NULL DEFAULT 0,
+  AccessFailedCount INT NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS AspNetUserRoles (
+  UserId VARCHAR(128) NOT NULL,
+  RoleId VARCHAR(128) NOT NULL,
+  PRIMARY KEY (UserId, RoleId)
+);
+CREATE TABLE IF NOT EXISTS UserClients (
+  UserId VARCHAR(128) NOT NULL,
+  ClientId VARCHAR(128) NOT NULL,
+  RefreshTokenLifeTime INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (UserId, ClientId)
+);
+CREATE TABLE IF NOT EXISTS SoatWsIp (
+  id BIGINT PRIMARY KEY,
+  ip VARCHAR(50) NOT NULL,
+  claveHmac VARCHAR(256),
+  snHabilitado INT NOT NULL DEFAULT 1
+);
+CREATE TABLE IF NOT EXISTS SoatWsUsuarios (
+  idUser INT AUTO_INCREMENT PRIMARY KEY,
+  userName VARCHAR(100) NOT NULL UNIQUE,
+  password VARCHAR(256),
+  snHabilitado INT NOT NULL DEFAULT 1,
+  idIp BIGINT,
+  codAgente BIGINT,
+  codPtoVta BIGINT,
+  clientId VARCHAR(128),
+  snAuthToken INT NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS SoatWsMethods (
+  id BIGINT AUTO_INCREMENT PRIMARY KEY,
+  methodAutenticar VARCHAR(100) NOT NULL
+);
+CREATE TABLE IF NOT EXISTS SoatWsUsuariosPermisos (
+  id BIGINT AUTO_INCREMENT PRIMARY KEY,
+  snValida INT NOT NULL DEFAULT 1,
+  userName VARCHAR(100) NOT NULL,
+  ip VARCHAR(50),
+  method VARCHAR(100)
+);
