@@ -69,6 +69,11 @@ namespace Microsoft.AspNet.Identity
         Task<TRole> FindByNameAsync(string roleName);
     }
 
+    /// <summary>Makes and checks tokens for a user (e-mail confirmation, password reset).</summary>
+    public interface IUserTokenProvider<TUser, in TKey> where TUser : class, IUser<TKey>
+    {
+    }
+
     public interface IIdentityValidator<in T>
     {
         Task<IdentityResult> ValidateAsync(T item);

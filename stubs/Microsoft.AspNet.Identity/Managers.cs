@@ -23,6 +23,8 @@ namespace Microsoft.AspNet.Identity
 
         public PasswordHasher PasswordHasher { get; set; }
 
+        public IUserTokenProvider<TUser, string> UserTokenProvider { get; set; }
+
         private IUserPasswordStore<TUser> PasswordStore
         {
             get { return Store as IUserPasswordStore<TUser> ?? throw new NotSupportedException("Store does not implement IUserPasswordStore<TUser>."); }

@@ -1,6 +1,7 @@
 using Microsoft.AspNet.Identity.EntityFramework;
 using PrileTia.Servicios.Web.Rest.Seguridad.Dto;
 using System.Data.Entity;
+using RefreshToken = PrileTia.Servicios.Web.Rest.AuthServer.DTOs.RefreshToken;
 
 namespace PrileTia.Servicios.Web.Rest.Seguridad.DAO
 {

@@ -6,6 +6,7 @@ using PrileTia.Servicios.Web.Rest.Seguridad.Dto;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
+using RefreshToken = PrileTia.Servicios.Web.Rest.AuthServer.DTOs.RefreshToken;
 using System.Data.Entity.Core.Objects;
 using System.Data.Entity.Infrastructure;
 using System.Linq;

@@ -25,4 +25,12 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.Dto
 
         public string ProviderKey { get; set; }
     }
+    public class RegisterBindingModel
+    {
+        public string UserName { get; set; }
+
+        public string Password { get; set; }
+
+        public string AppClientId { get; set; }
+    }
 }

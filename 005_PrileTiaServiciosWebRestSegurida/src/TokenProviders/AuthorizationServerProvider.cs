@@ -19,7 +19,6 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.TokenProviders
     using Base;
     using AuthServer;
     using AuthServer.DTOs;
-    using AuthServer.ViewModels;
     using Validadores;
 
     using PrileTia.Utilidades.Generales.Entidades;
