@@ -135,7 +135,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
         }
 
         [HttpPost]
-        public ActionResult GenerateSecretId(object key)
+        public ActionResult GenerateSecretId(string key)
         {
             // The secret is derived from the given key by AdministratorHelper.GenerateSecret.
             string secretId = AdministratorHelper.GenerateSecret(key.ToString());

@@ -1,0 +1,1 @@
+<%@ Application Inherits="PrileTia.Web.PaymentsServer.MvcApplication" Language="C#" %>

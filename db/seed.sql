@@ -1,0 +1,10 @@
+-- Initial data the web app's jobs need: one client application, the administration role and
+-- one user holding it (user "admin", password "Admin#2026"; client "AppPagos", secret "SecretoPagos").
+INSERT IGNORE INTO Clients (Id, Name, Secret, ApplicationType, Active, AllowedOrigin, AllowFlowCode, AllowFlowPassword,
+  RefreshTokenLifeTime, AccessTokeLifeTime, AuthCodeLifeTime, AllowRefreshToken, uriExternal, requiereStateCode)
+VALUES ('AppPagos', 'Pagos', 'SecretoPagos', 1, 1, '*', 1, 1, 7200, 3600, 60, 1, 'http://127.0.0.1:18080/', 0);
+INSERT IGNORE INTO AspNetRoles (Id, Name) VALUES ('7d2b0b1e-6c1a-4f7e-9d35-3c1f1a6b7a01', 'rol-adminPayment');
+INSERT IGNORE INTO AspNetUsers (Id, UserName, PasswordHash, SecurityStamp)
+VALUES ('0b6f6a43-5f2e-4f0c-8f57-2d4b1c3e9a10', 'admin', 'ADWBkJwGmxHq9qWTSNvQ1pggz5xKJDhieUCS9toCdKdYd3PszR0IJva4pHbvsjV1jw==', '5e0c2f8a-2a55-4d1b-9b7e-6f0a7c1d2e33');
+INSERT IGNORE INTO AspNetUserRoles (UserId, RoleId) VALUES ('0b6f6a43-5f2e-4f0c-8f57-2d4b1c3e9a10', '7d2b0b1e-6c1a-4f7e-9d35-3c1f1a6b7a01');
+INSERT IGNORE INTO UserClients (UserId, ClientId, RefreshTokenLifeTime) VALUES ('0b6f6a43-5f2e-4f0c-8f57-2d4b1c3e9a10', 'AppPagos', 7200);
