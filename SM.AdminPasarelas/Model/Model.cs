@@ -47,7 +47,8 @@ namespace SM.AdminPasarelas.Model
         public string franchise { get; set; }
         public string bank_name { get; set; }
         public string bank_code { get; set; }
-        public string cod_aut { get; set; }
+        /// <summary>The gateway's authorization number (0 when it gave none).</summary>
+        public long cod_aut { get; set; }
         public string cod_respuesta { get; set; }
     }
 
@@ -71,7 +72,7 @@ namespace SM.AdminPasarelas.Model
                 franchise = pago.Franquicia,
                 bank_name = pago.Banco,
                 bank_code = pago.CodBanco,
-                cod_aut = pago.CodAut,
+                cod_aut = long.TryParse(pago.CodAut, out long codAut) ? codAut : 0,
                 cod_respuesta = pago.CodRespuesta
             };
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
-using PrileTia.Utilidades.Generales;
 using SM.AdminPasarelas.DAO.Repositorios;
 using SM.AdminPasarelas.DTOs;
 using SM.AdminPasarelas.Helpers;
@@ -77,7 +76,7 @@ namespace SM.AdminPasarelas.Proveedores
 
         protected override string XmlPago(PaymentDataModel datos)
         {
-            return Comunes.SerializarXml(new KushkiData
+            return Xml(new KushkiData
             {
                 commerceName = datos.CommerceName,
                 additionalObservations = datos.Description,

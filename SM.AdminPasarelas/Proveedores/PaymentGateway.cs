@@ -5,7 +5,8 @@ using System.Web;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PrileTia.Utilidades.Generales;
+using System.IO;
+using System.Xml;
 using SM.AdminPasarelas.DAO.Repositorios;
 using SM.AdminPasarelas.DTOs;
 using SM.AdminPasarelas.Helpers;
@@ -56,11 +57,22 @@ namespace SM.AdminPasarelas.Proveedores
 
         protected virtual string XmlPago(PaymentDataModel datos)
         {
-            return Comunes.SerializarXml(new SolicitudPasarela
+            return Xml(new SolicitudPasarela
             {
                 IdRecaudo = datos.IdRecaudo, Valor = datos.TotalAmount, Descripcion = datos.Description,
                 UrlRespuesta = datos.UrlResponse, UrlConfirmacion = ConfigurationManager.AppSettings["AchUrlConfirmacion"]
             });
+        }
+
+        /// <summary>The object as XML, without declaration or namespaces.</summary>
+        protected static string Xml(object objeto)
+        {
+            var texto = new StringWriter();
+            var espacios = new XmlSerializerNamespaces();
+            espacios.Add(string.Empty, string.Empty);
+            using (var escritor = XmlWriter.Create(texto, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                new XmlSerializer(objeto.GetType()).Serialize(escritor, objeto, espacios);
+            return texto.ToString();
         }
 
         /// <summary>The voucher: the stored payment.</summary>
@@ -123,7 +135,7 @@ namespace SM.AdminPasarelas.Proveedores
                 pse_bank = tarjeta ? respuesta.paymentResult.franchise : respuesta.paymentResult.bank_name,
                 bank_id = tarjeta ? (respuesta.paymentResult.franchise == "VISA" ? "10" : "28") : respuesta.paymentResult.bank_code,
                 fecProc = respuesta.paymentResult.date_transaction.ToString("dd/MM/yyyy HH:mm:ss"),
-                cod_pse = respuesta.paymentResult.cod_aut,
+                cod_pse = respuesta.paymentResult.cod_aut.ToString(),
                 codRespuesta = respuesta.paymentResult.cod_respuesta
             };
         }

@@ -1,7 +1,8 @@
 // Stand-in for the payment gateways' servers (ACH for PSE, PAGO for cards), which can't be had
 // here: a payment page that takes the site's posted payment, lets the payer approve or decline it,
 // calls ACH's confirmation back to the site and sends the payer to the commerce; and a status
-// query. Usage: Pasarelas.exe PORT (listens on 127.0.0.1 only).
+// query. Kushki.cs adds Kushki's API and pages; Comercio.cs a commerce that takes confirmations.
+// Usage: Pasarelas.exe PORT SITE_URL PUBLIC_MERCHANT_ID PRIVATE_MERCHANT_ID (listens on 127.0.0.1).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -34,14 +35,17 @@ namespace Pasarelas
         public DateTime? fecha;
     }
 
-    public static class Program
+    public static partial class Program
     {
         private static readonly ConcurrentDictionary<string, Pago> _pagos = new ConcurrentDictionary<string, Pago>();
         private static readonly HttpClient _http = new HttpClient();
         private static readonly Random _azar = new Random();
 
+        private static string[] _args;
+
         public static void Main(string[] args)
         {
+            _args = args;
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + args[0] + "/");
             listener.Start();
@@ -58,7 +62,18 @@ namespace Pasarelas
             {
                 string[] ruta = contexto.Request.Url.AbsolutePath.Trim('/').Split('/');
                 string pasarela = ruta[0], accion = ruta.Length > 1 ? ruta[1] : string.Empty;
-                if ((pasarela == "ach" || pasarela == "pago") && accion == "pago" && contexto.Request.HttpMethod == "POST")
+                contexto.Response.AddHeader("Access-Control-Allow-Origin", "*");
+                if (contexto.Request.HttpMethod == "OPTIONS")
+                {
+                    contexto.Response.AddHeader("Access-Control-Allow-Headers", contexto.Request.Headers["Access-Control-Request-Headers"] ?? "*");
+                    contexto.Response.AddHeader("Access-Control-Allow-Methods", "GET, POST");
+                    Responder(contexto, 200, "text/plain", string.Empty);
+                }
+                else if (pasarela == "kushki")
+                    Kushki(contexto, ruta);
+                else if (pasarela == "comercio")
+                    Comercio(contexto, accion);
+                else if ((pasarela == "ach" || pasarela == "pago") && accion == "pago" && contexto.Request.HttpMethod == "POST")
                     RecibirPago(contexto, pasarela);
                 else if ((pasarela == "ach" || pasarela == "pago") && accion == "resolver" && contexto.Request.HttpMethod == "POST")
                     Resolver(contexto, pasarela);
@@ -73,11 +88,16 @@ namespace Pasarelas
             }
         }
 
-        private static Dictionary<string, string> Form(HttpListenerRequest request)
+        private static string Cuerpo(HttpListenerRequest request)
         {
             using (var lector = new StreamReader(request.InputStream, Encoding.UTF8))
+                return lector.ReadToEnd();
+        }
+
+        private static Dictionary<string, string> Form(HttpListenerRequest request)
+        {
             {
-                var campos = HttpUtility.ParseQueryString(lector.ReadToEnd());
+                var campos = HttpUtility.ParseQueryString(Cuerpo(request));
                 var resultado = new Dictionary<string, string>();
                 foreach (string clave in campos)
                     resultado[clave] = campos[clave];

@@ -5,8 +5,6 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Web;
-using System.Web.Http.Cors;
-using System.Web.Http.Results;
 using System.Web.Mvc;
 using System.Xml;
 using System.Xml.Serialization;
@@ -35,7 +33,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
         public ActionResult initProcessPayment()
         {
             var data = Request.Form["data"];
-            Stream stream = Helper.GetStreamFromString(data);
+            Stream stream = PrileTia.Web.PaymentsServer.Helpers.Helper.GetStreamFromString(data);
             var settings = new XmlReaderSettings();
             settings.ValidationType = ValidationType.None;
             var mylXmlReader = XmlReader.Create(stream, settings);
@@ -76,7 +74,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
 
 
         [HttpPost]
-        public JsonResult<Dictionary<string, object>> ProcessTcPayment()
+        public ActionResult ProcessTcPayment()
         {
             try
             {
@@ -102,7 +100,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
                 sbHtml.Append("</head><body onload=\"document.form1.submit();\">");
 
                 sbHtml.Append("<form name=\"form1\" method=\"post\" action=\"" + dtr.urlResponse + "\" >");
-                sbHtml.Append(string.Format("<input name=\"{0}\" type=\"hidden\" value=\"{1}\">","idRecaudo", dtr.purchaseData));
+                sbHtml.Append(string.Format("<input name=\"{0}\" type=\"hidden\" value=\"{1}\">","idRecaudo", dtr.purchaseData.purchaseCode));
 
 
                 if (!string.IsNullOrEmpty(response.ticketNumber))
@@ -117,7 +115,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
 
                 sbHtml.Append("</form>");
                 sbHtml.Append("</body></html>");
-                return null;
+                return Content(sbHtml.ToString(), "text/html");
 
 
 

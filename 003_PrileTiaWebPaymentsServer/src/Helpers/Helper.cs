@@ -1,5 +1,7 @@
 using System;
 using System.Diagnostics;
+using System.IO;
+using System.Text;
 using Autofac;
 using PrileTia.Servicios.Web.Rest.AuthServer;
 using PrileTia.Servicios.Web.Rest.AuthServer.DTOs;
@@ -9,6 +11,11 @@ namespace PrileTia.Web.PaymentsServer.Helpers
 {
     public static class Helper
     {
+        public static Stream GetStreamFromString(string texto)
+        {
+            return new MemoryStream(Encoding.UTF8.GetBytes(texto ?? string.Empty));
+        }
+
         /// <summary>
         /// Database check (api/pms/TestDB): stores a batch of authorization codes and redeems each
         /// one, as the code flow does, and tells how many came back and how long it took.

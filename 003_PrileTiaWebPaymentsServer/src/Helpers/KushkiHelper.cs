@@ -114,19 +114,17 @@ namespace PrileTia.Web.PaymentsServer.Helpers
             IRestResponse response = client.Execute(request);
 
             KushkiTcDataResponse respuesta = new KushkiTcDataResponse();
+            KushkiTcDataResponse cuerpo = JsonConvert.DeserializeObject<KushkiTcDataResponse>(response.Content) ?? new KushkiTcDataResponse();
             // Only 200 and 201 count as success; every other status, including a failed
             // connection, goes to the error branch.
             if (response.StatusCode == HttpStatusCode.Created || response.StatusCode == HttpStatusCode.OK)
             {
-                // Content[0] is the first character of the response body, not a parsed field.
-                respuesta.ticketNumber = response.Content[0].ToString();
+                respuesta.ticketNumber = cuerpo.ticketNumber;
             }
             else
             {
-                // Takes single characters of the body, so an empty or one-character body throws
-                // IndexOutOfRangeException.
-                respuesta.code = response.Content[0].ToString();
-                respuesta.message = response.Content[1].ToString();
+                respuesta.code = cuerpo.code;
+                respuesta.message = cuerpo.message;
             }
             return respuesta;
 
@@ -308,9 +306,9 @@ namespace PrileTia.Web.PaymentsServer.Helpers
             mem.Position = 0;
             System.IO.StreamReader sreader = new System.IO.StreamReader(mem, System.Text.Encoding.UTF8);
             string xml = sreader.ReadToEnd();
-            // Removes the XML declaration line, which only matches in this exact form and line
+            // Removes the XML declaration line, which the serializer ends with the platform's line
             // ending.
-            xml = xml.Replace("<?xml version=\"1.0\"?>\r\n", "");
+            xml = xml.Replace("<?xml version=\"1.0\"?>" + Environment.NewLine, "");
 
             if (confirm) result.Add("urlConfirm", urlSave); else result.Add("urlResponse", urlSave);
             result.Add("data", xml);
