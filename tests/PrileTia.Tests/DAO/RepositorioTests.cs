@@ -81,6 +81,7 @@ namespace PrileTia.Tests.DAO
 
                 var porSql = repo.Productos.GetList("SELECT Id, Nombre, Precio FROM Producto WHERE Precio >= :Precio ORDER BY Precio", new ParametroPrecio { Precio = 4 });
                 Assert.Equal(new[] { "agua", "leche" }, porSql.Select(x => x.Nombre));
+                Assert.Equal("leche", repo.Productos.QueryFirstOrDefault("SELECT Id, Nombre, Precio FROM Producto WHERE Precio > :Precio", new ParametroPrecio { Precio = 4 }).Nombre);
 
                 repo.Productos.Borrar(x => x.Precio < 4);
                 Assert.Equal(2, repo.Productos.GetList().Count());

@@ -205,7 +205,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         {
             // These SQL helpers use only the stateful session; with a stateless repository session
             // returns null, so they need a stateful one.
-            var query = session.CreateSQLQuery(sql).SetParameters(parametros);
+            var query = session.CreateSQLQuery(sql).SetParameters(parametros).SetResultTransformer(Transformers.AliasToBean(typeof(T)));
             return query.UniqueResult<T>();
         }
 

@@ -144,7 +144,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         {
             // UniqueResult throws when the SQL returns more than one row, so the query must yield
             // at most one row despite the method name.
-            var query = _repositorio.Session.CreateSQLQuery(sql).SetParameters(parametros);
+            var query = _repositorio.Session.CreateSQLQuery(sql).SetParameters(parametros).SetResultTransformer(Transformers.AliasToBean(typeof(T)));
 
             return query.UniqueResult<T>();
         }
