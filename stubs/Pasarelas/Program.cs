@@ -60,6 +60,8 @@ namespace Pasarelas
         {
             try
             {
+                // Each answer closes its connection, so no client reuses one the listener has dropped.
+                contexto.Response.KeepAlive = false;
                 string[] ruta = contexto.Request.Url.AbsolutePath.Trim('/').Split('/');
                 string pasarela = ruta[0], accion = ruta.Length > 1 ? ruta[1] : string.Empty;
                 contexto.Response.AddHeader("Access-Control-Allow-Origin", "*");
