@@ -47,7 +47,7 @@ namespace SM.AdminPasarelas.Helpers
         {
             using (var repositorio = new RepositoryPagos())
             {
-                var pago = repositorio.Pagos.GetById(idRecaudo) ?? throw new ArgumentException("No existe el recaudo " + idRecaudo);
+                var pago = repositorio.GetPago(idRecaudo);
                 return CreateInstance((TypePaymentMethod)Enum.Parse(typeof(TypePaymentMethod), pago.TipoMedio), (PaymentMethod)Enum.Parse(typeof(PaymentMethod), pago.Pasarela));
             }
         }

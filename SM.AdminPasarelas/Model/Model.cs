@@ -84,7 +84,7 @@ namespace SM.AdminPasarelas.Model
         private static Pago LeerPago(string idRecaudo)
         {
             using (var repositorio = new RepositoryPagos())
-                return repositorio.Pagos.GetById(idRecaudo) ?? throw new ArgumentException("No existe el recaudo " + idRecaudo);
+                return repositorio.GetPago(idRecaudo);
         }
     }
 

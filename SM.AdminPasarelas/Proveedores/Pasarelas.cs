@@ -24,12 +24,17 @@ namespace SM.AdminPasarelas.Proveedores
             get { return ConfigurationManager.AppSettings["AchUrlPago"]; }
         }
 
+        protected override string UrlEstado
+        {
+            get { return ConfigurationManager.AppSettings["AchUrlEstado"]; }
+        }
+
         /// <summary>The ACH callback's query string: idRecaudo, estado, cus, banco, codBanco.</summary>
         public void GetPaymentProcessConfirm(Dictionary<string, string> queryString)
         {
             using (var repositorio = new RepositoryPagos())
             {
-                var pago = repositorio.Pagos.GetById(queryString["idRecaudo"]) ?? throw new ArgumentException("No existe el recaudo " + queryString["idRecaudo"]);
+                var pago = repositorio.GetPago(queryString["idRecaudo"]);
                 pago.Estado = CodigoEstado(queryString["estado"]);
                 pago.Mensaje = queryString["estado"];
                 pago.FechaTransaccion = DateTime.Now;
@@ -55,6 +60,11 @@ namespace SM.AdminPasarelas.Proveedores
         protected override string UrlPago
         {
             get { return ConfigurationManager.AppSettings["PagoUrlPago"]; }
+        }
+
+        protected override string UrlEstado
+        {
+            get { return ConfigurationManager.AppSettings["PagoUrlEstado"]; }
         }
     }
 
@@ -116,7 +126,7 @@ namespace SM.AdminPasarelas.Proveedores
         /// <summary>Settles a payment from a Kushki status: approved… gives 1, declined… or rejected… 2, else pending.</summary>
         internal static void Liquidar(RepositoryPagos repositorio, string idRecaudo, string status, string cus, string bankId, string codAut, string codRespuesta, DateTime? fecha)
         {
-            var pago = repositorio.Pagos.GetById(idRecaudo) ?? throw new ArgumentException("No existe el recaudo " + idRecaudo);
+            var pago = repositorio.GetPago(idRecaudo);
             string estado = (status ?? string.Empty).ToLowerInvariant();
             pago.Estado = estado.StartsWith("approv") ? 1 : estado.StartsWith("declin") || estado.StartsWith("reject") ? 2 : PaymentResponse.Pendiente;
             pago.Mensaje = status;

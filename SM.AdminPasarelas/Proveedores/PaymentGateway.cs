@@ -38,6 +38,12 @@ namespace SM.AdminPasarelas.Proveedores
         /// <summary>The payment page; settings name it.</summary>
         protected abstract string UrlPago { get; }
 
+        /// <summary>Where the gateway answers a payment's state; settings name it.</summary>
+        protected virtual string UrlEstado
+        {
+            get { return null; }
+        }
+
         public PaymentRequest PaymentProcess(PaymentDataModel datos)
         {
             if (datos.TotalAmount <= 0)
@@ -86,17 +92,16 @@ namespace SM.AdminPasarelas.Proveedores
         {
             using (var repositorio = new RepositoryPagos())
             {
-                var pago = repositorio.Pagos.GetById(idRecaudo) ?? throw new ArgumentException("No existe el recaudo " + idRecaudo);
+                var pago = repositorio.GetPago(idRecaudo);
                 ConsultarEstado(repositorio, pago);
-                return Confirmacion(new PaymentResponse(repositorio.Pagos.GetById(idRecaudo)));
+                return Confirmacion(new PaymentResponse(pago));
             }
         }
 
         /// <summary>GET {status URL}?idRecaudo= answers the gateway's record of the payment as JSON.</summary>
         protected virtual void ConsultarEstado(RepositoryPagos repositorio, Pago pago)
         {
-            string url = ConfigurationManager.AppSettings[Pasarela == PaymentMethod.ACH ? "AchUrlEstado" : "PagoUrlEstado"];
-            var estado = JObject.Parse(Http.GetStringAsync(url + "?idRecaudo=" + Uri.EscapeDataString(pago.IdRecaudo)).Result);
+            var estado = JObject.Parse(Http.GetStringAsync(UrlEstado + "?idRecaudo=" + Uri.EscapeDataString(pago.IdRecaudo)).Result);
             pago.Estado = CodigoEstado((string)estado["estado"]);
             pago.Mensaje = (string)estado["mensaje"];
             pago.FechaTransaccion = (DateTime?)estado["fecha"];

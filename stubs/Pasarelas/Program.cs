@@ -98,13 +98,11 @@ namespace Pasarelas
 
         private static Dictionary<string, string> Form(HttpListenerRequest request)
         {
-            {
-                var campos = HttpUtility.ParseQueryString(Cuerpo(request));
-                var resultado = new Dictionary<string, string>();
-                foreach (string clave in campos)
-                    resultado[clave] = campos[clave];
-                return resultado;
-            }
+            var campos = HttpUtility.ParseQueryString(Cuerpo(request));
+            var resultado = new Dictionary<string, string>();
+            foreach (string clave in campos)
+                resultado[clave] = campos[clave];
+            return resultado;
         }
 
         /// <summary>The site posts form field "data": the payment as XML (PagoPasarela).</summary>

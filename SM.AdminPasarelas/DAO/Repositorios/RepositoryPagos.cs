@@ -1,3 +1,4 @@
+using System;
 using PrileTia.DAO.ORM.NH.Infraestructura.ConfigMappingORM;
 using PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base;
 using SM.AdminPasarelas.DAO.Mapping;
@@ -18,6 +19,12 @@ namespace SM.AdminPasarelas.DAO.Repositorios
         public IRepositorioEntity<KushkiDataRequestDTO> KushkiRequests { get; set; }
 
         public IRepositorioEntity<KushkiDataResponseDTO> KushkiResponses { get; set; }
+
+        /// <summary>The stored payment with this collection id; an unknown id throws.</summary>
+        public Pago GetPago(string idRecaudo)
+        {
+            return Pagos.GetById(idRecaudo) ?? throw new ArgumentException("No existe el recaudo " + idRecaudo);
+        }
 
         protected override void ConfigMapping()
         {

@@ -40,8 +40,11 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             _repositorio.Session.Update(registro);
             // Flush must come before Evict; an entity evicted while its change is still pending
             // would leave that change unwritten, so without a flush it stays in the session.
-            if (flush) _repositorio.Flush();
-            if (flush) _repositorio.Evict(registro);
+            if (flush)
+            {
+                _repositorio.Flush();
+                _repositorio.Evict(registro);
+            }
         }
 
         /// <summary>
@@ -68,8 +71,11 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         public void Borrar(T registro, bool flush = true)
         {
             _repositorio.Session.Delete(registro);
-            if (flush) _repositorio.Flush();
-            if (flush) _repositorio.Evict(registro);
+            if (flush)
+            {
+                _repositorio.Flush();
+                _repositorio.Evict(registro);
+            }
         }
 
         public bool Exists(Expression<Func<T, bool>> filtro)
@@ -115,8 +121,11 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         public void Insertar(T registro,  bool flush = true)
         {
             _repositorio.Session.Save(registro);
-            if (flush) _repositorio.Flush();
-            if (flush) _repositorio.Evict(registro);
+            if (flush)
+            {
+                _repositorio.Flush();
+                _repositorio.Evict(registro);
+            }
         }
 
         public void InsertarOrActualizar(List<T> registros)
@@ -136,8 +145,11 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         public void InsertarOrActualizar(T registro, bool flush = true)
         {
             _repositorio.Session.SaveOrUpdate(registro);
-            if (flush) _repositorio.Flush();
-            if (flush) _repositorio.Evict(registro);
+            if (flush)
+            {
+                _repositorio.Flush();
+                _repositorio.Evict(registro);
+            }
         }
 
         public T QueryFirstOrDefault(string sql, object parametros)
