@@ -31,10 +31,10 @@ namespace Pasarelas
     {
         private static readonly ConcurrentDictionary<string, TokenKushki> _tokens = new ConcurrentDictionary<string, TokenKushki>();
 
-        private static readonly object[] _bancos =
+        private static readonly Banco[] _bancos =
         {
-            new { code = "1022", name = "BANCO DE PRUEBAS" },
-            new { code = "1007", name = "BANCO DE BOGOTA PRUEBAS" }
+            new Banco { code = "1022", name = "BANCO DE PRUEBAS" },
+            new Banco { code = "1007", name = "BANCO DE BOGOTA PRUEBAS" }
         };
 
         private static string SitioUrl { get { return _args[1]; } }

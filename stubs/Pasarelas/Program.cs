@@ -1,5 +1,6 @@
 // Stand-in for the payment gateways' servers (ACH for PSE, PAGO for cards), which can't be had
-// here: a payment page that takes the site's posted payment, lets the payer approve or decline it,
+// here: a payment page that takes the site's posted payment, lets the payer choose the bank (ACH)
+// or the card brand (PAGO) and approve or decline it,
 // calls ACH's confirmation back to the site and sends the payer to the commerce; and a status
 // query. Kushki.cs adds Kushki's API and pages; Comercio.cs a commerce that takes confirmations.
 // Usage: Pasarelas.exe PORT SITE_URL PUBLIC_MERCHANT_ID PRIVATE_MERCHANT_ID (listens on 127.0.0.1).
@@ -35,11 +36,18 @@ namespace Pasarelas
         public DateTime? fecha;
     }
 
+    public class Banco
+    {
+        public string code;
+        public string name;
+    }
+
     public static partial class Program
     {
         private static readonly ConcurrentDictionary<string, Pago> _pagos = new ConcurrentDictionary<string, Pago>();
         private static readonly HttpClient _http = new HttpClient();
         private static readonly Random _azar = new Random();
+        private static readonly string[] _franquicias = { "VISA", "MASTERCARD", "AMEX" };
 
         private static string[] _args;
 
@@ -121,9 +129,12 @@ namespace Pasarelas
                 throw new ArgumentException("Pago no valido");
             _pagos[pago.idRecaudo] = pago;
 
-            string boton(string decision) => string.Format("<form method=\"post\" action=\"/{0}/resolver\"><input type=\"hidden\" name=\"idRecaudo\" value=\"{1}\"/><input type=\"hidden\" name=\"decision\" value=\"{2}\"/><input type=\"submit\" value=\"{2}\"/></form>", pasarela, HttpUtility.HtmlAttributeEncode(pago.idRecaudo), decision);
-            Responder(contexto, 200, "text/html", string.Format("<html><body><h2>{0}</h2><p>{1}</p><p>Valor: {2}</p>{3}{4}</body></html>",
-                pasarela.ToUpper(), HttpUtility.HtmlEncode(pago.descripcion), pago.valor, boton("APROBADO"), boton("RECHAZADO")));
+            // The payer picks the bank (ACH) or the card brand (PAGO) and approves or declines.
+            string opciones = pasarela == "ach"
+                ? "<select name=\"codBanco\">" + string.Concat(Array.ConvertAll(_bancos, b => "<option value=\"" + b.code + "\">" + b.name + "</option>")) + "</select>"
+                : "<select name=\"franquicia\">" + string.Concat(Array.ConvertAll(_franquicias, f => "<option value=\"" + f + "\">" + f + "</option>")) + "</select>";
+            Responder(contexto, 200, "text/html", string.Format("<html><body><h2>{0}</h2><p>{1}</p><p>Valor: {2}</p><form method=\"post\" action=\"/{3}/resolver\"><input type=\"hidden\" name=\"idRecaudo\" value=\"{4}\"/>{5}<input type=\"submit\" name=\"decision\" value=\"APROBADO\"/><input type=\"submit\" name=\"decision\" value=\"RECHAZADO\"/></form></body></html>",
+                pasarela.ToUpper(), HttpUtility.HtmlEncode(pago.descripcion), pago.valor, pasarela, HttpUtility.HtmlAttributeEncode(pago.idRecaudo), opciones));
         }
 
         /// <summary>The payer's decision; ACH tells the site at once, PAGO waits to be asked.</summary>
@@ -135,6 +146,11 @@ namespace Pasarelas
                 Responder(contexto, 404, "text/plain", "No existe el pago");
                 return;
             }
+            form.TryGetValue("codBanco", out string codBanco);
+            form.TryGetValue("franquicia", out string franquicia);
+            Banco banco = Array.Find(_bancos, b => b.code == codBanco);
+            if (pasarela == "ach" ? banco == null : Array.IndexOf(_franquicias, franquicia) < 0)
+                throw new ArgumentException(pasarela == "ach" ? "Banco no valido" : "Franquicia no valida");
             bool aprobado = form["decision"] == "APROBADO";
             pago.estado = aprobado ? "APROBADO" : "RECHAZADO";
             pago.mensaje = aprobado ? "Transaccion aprobada" : "Transaccion rechazada";
@@ -147,13 +163,13 @@ namespace Pasarelas
             }
             if (pasarela == "ach")
             {
-                pago.banco = "BANCO DE PRUEBAS";
-                pago.codBanco = "1022";
+                pago.banco = banco.name;
+                pago.codBanco = banco.code;
                 string url = pago.urlConfirmacion + "?idRecaudo=" + Uri.EscapeDataString(pago.idRecaudo) + "&estado=" + pago.estado + "&cus=" + pago.cus + "&banco=" + Uri.EscapeDataString(pago.banco) + "&codBanco=" + pago.codBanco;
                 _http.GetAsync(url).Result.EnsureSuccessStatusCode();
             }
             else
-                pago.franquicia = "VISA";
+                pago.franquicia = franquicia;
 
             contexto.Response.Redirect(pago.urlRespuesta + (pago.urlRespuesta.Contains("?") ? "&" : "?") + "idRecaudo=" + Uri.EscapeDataString(pago.idRecaudo));
             contexto.Response.Close();

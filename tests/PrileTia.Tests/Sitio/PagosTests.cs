@@ -35,14 +35,14 @@ namespace PrileTia.Tests.Sitio
         }
 
         /// <summary>Posts the auto-post form to the gateway's page and decides there as the payer would.</summary>
-        private static async Task<string> PagarEnPasarela(JObject proceso, string decision)
+        private static async Task<string> PagarEnPasarela(JObject proceso, string decision, string campo, string eleccion)
         {
             string url = (string)proceso["url"];
             string xml = WebUtility.HtmlDecode(Regex.Match((string)proceso["dataSend"], "value=\"([^\"]*)\"").Groups[1].Value);
             var pagina = await Sitio.Cliente.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { { "data", xml } }));
-            Assert.Equal(HttpStatusCode.OK, pagina.StatusCode);
+            Assert.Contains("<option value=\"" + eleccion + "\">", await pagina.Content.ReadAsStringAsync());
             string idRecaudo = Regex.Match(xml, "<IdRecaudo>([^<]*)</IdRecaudo>").Groups[1].Value;
-            var resuelto = await Sitio.Cliente.PostAsync(url.Substring(0, url.LastIndexOf('/')) + "/resolver", new FormUrlEncodedContent(new Dictionary<string, string> { { "idRecaudo", idRecaudo }, { "decision", decision } }));
+            var resuelto = await Sitio.Cliente.PostAsync(url.Substring(0, url.LastIndexOf('/')) + "/resolver", new FormUrlEncodedContent(new Dictionary<string, string> { { "idRecaudo", idRecaudo }, { "decision", decision }, { campo, eleccion } }));
             Assert.Equal(HttpStatusCode.Redirect, resuelto.StatusCode);
             return idRecaudo;
         }
@@ -68,12 +68,12 @@ namespace PrileTia.Tests.Sitio
             Assert.True((bool)proceso["success"]);
             Assert.Contains("<form method=\"POST\" action=\"" + (string)proceso["url"] + "\">", (string)proceso["data"]);
 
-            string idRecaudo = await PagarEnPasarela(proceso, "APROBADO");
+            string idRecaudo = await PagarEnPasarela(proceso, "APROBADO", "codBanco", "1007");
 
             var confirmacion = (await Pms("GetDataConfirm", token, JsonConvert.SerializeObject(idRecaudo)))["paymentConfirmResponse"];
             Assert.Equal(1, (int)confirmacion["transactionState"]);
             Assert.Equal("PSE", (string)confirmacion["payment_method_name"]);
-            Assert.Equal("BANCO DE PRUEBAS", (string)confirmacion["pse_bank"]);
+            Assert.Equal("BANCO DE BOGOTA PRUEBAS", (string)confirmacion["pse_bank"]);
             var comprobante = (await Pms("GetConfirmPayment", token, JsonConvert.SerializeObject(idRecaudo)))["voucherPayment"];
             Assert.Equal(1, (int)comprobante["paymentStatus"]["cod_estado"]);
             Assert.Equal(1000m, (decimal)comprobante["paymentData"]["TotalAmount"]);
@@ -86,14 +86,14 @@ namespace PrileTia.Tests.Sitio
         {
             string token = await Sitio.Token("recaudos", "Recaudos#2026");
             var proceso = await Pagar(token, 1, 2);
-            string idRecaudo = await PagarEnPasarela(proceso, "RECHAZADO");
+            string idRecaudo = await PagarEnPasarela(proceso, "RECHAZADO", "franquicia", "MASTERCARD");
 
             var comprobante = (await Pms("GetConfirmPayment", token, JsonConvert.SerializeObject(idRecaudo)))["voucherPayment"];
             Assert.Equal(7, (int)comprobante["paymentStatus"]["cod_estado"]);
             var confirmacion = (await Pms("GetDataConfirm", token, JsonConvert.SerializeObject(idRecaudo)))["paymentConfirmResponse"];
             Assert.Equal(2, (int)confirmacion["transactionState"]);
             Assert.Equal("TC", (string)confirmacion["payment_method_name"]);
-            Assert.Equal("10", (string)confirmacion["bank_id"]);
+            Assert.Equal("28", (string)confirmacion["bank_id"]);
         }
 
         [Fact]

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNet.Identity;
 using Microsoft.Owin;
@@ -46,12 +49,19 @@ namespace PrileTia.Tests.Sitio
             Assert.Equal(HttpStatusCode.BadRequest, malo.StatusCode);
             Assert.Equal("invalid_grant", (string)(await Sitio.Json(malo))["error"]);
 
-            var autorizar = await Sitio.Get("api/Account/Auth?response_type=code&client_id=AppPagos&redirect_uri=" + WebUtility.UrlEncode(Sitio.Cliente.BaseAddress.ToString()) + "&userId=admin");
+            string ruta = "api/Account/Auth?response_type=code&client_id=AppPagos&redirect_uri=" + WebUtility.UrlEncode(Sitio.Cliente.BaseAddress.ToString());
+            Assert.Equal(HttpStatusCode.Found, (await Sitio.Get(ruta + "&userId=admin")).StatusCode);
+            var pedido = new HttpRequestMessage(HttpMethod.Get, ruta + "&state=xyz");
+            pedido.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("codigo:Codigo#2026")));
+            var autorizar = await Sitio.Cliente.SendAsync(pedido);
             Assert.Equal(HttpStatusCode.Found, autorizar.StatusCode);
-            string codigo = ReadableStringCollection.Parse(autorizar.Headers.Location.Query)["code"];
-            var canje = await Sitio.Post("api/Account/Token", Form("grant_type", "authorization_code", "code", codigo, "client_id", "AppPagos", "client_secret", "SecretoPagos", "redirect_uri", Sitio.Cliente.BaseAddress.ToString()));
-            Assert.Equal(HttpStatusCode.OK, canje.StatusCode);
-            Assert.NotNull((string)(await Sitio.Json(canje))["access_token"]);
+            var query = ReadableStringCollection.Parse(autorizar.Headers.Location.Query);
+            Assert.Equal("xyz", query["state"]);
+            var canje = Form("grant_type", "authorization_code", "code", query["code"], "client_id", "AppPagos", "client_secret", "SecretoPagos", "redirect_uri", Sitio.Cliente.BaseAddress.ToString());
+            var token = await Sitio.Post("api/Account/Token", canje);
+            Assert.Equal(HttpStatusCode.OK, token.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await Sitio.Get("Administrator/Index_0", (string)(await Sitio.Json(token))["access_token"])).StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, (await Sitio.Post("api/Account/Token", canje)).StatusCode);
         }
 
         [Fact]
