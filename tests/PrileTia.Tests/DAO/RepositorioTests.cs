@@ -182,6 +182,9 @@ namespace PrileTia.Tests.DAO
                     Assert.Equal("clasico", lector.GetString(0));
                     Assert.Equal(9m, lector.GetDecimal(1));
                 }
+                var tabla = repo.EjecutarComandoDataTable("SELECT Nombre, Precio FROM Producto");
+                Assert.Equal("clasico", Assert.Single(tabla.Rows.Cast<System.Data.DataRow>())["Nombre"]);
+                Assert.Equal(9m, tabla.Rows[0]["Precio"]);
             }
         }
 

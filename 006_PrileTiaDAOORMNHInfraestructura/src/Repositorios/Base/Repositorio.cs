@@ -207,8 +207,11 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
 
         public DataTable EjecutarComandoDataTable(string ssql)
         {
-
-            return new DataTable();
+            DataTable tabla = new DataTable();
+            using (IDbCommand command = ConfigurarComando(ssql))
+            using (IDataReader reader = command.ExecuteReader())
+                tabla.Load(reader);
+            return tabla;
 
         }
 

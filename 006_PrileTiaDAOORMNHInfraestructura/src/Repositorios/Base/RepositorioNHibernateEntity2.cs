@@ -32,8 +32,8 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         }
 
         /// <summary>
-        /// Every single-record write evicts the entity afterwards, so later reads of the same id go
-        /// back to the database instead of the session cache.
+        /// A single-record write with flush is flushed and then evicted, so later reads of the same id
+        /// go back to the database instead of the session cache; without flush it stays in the session.
         /// </summary>
         public void Actualizar(T registro, bool flush = true)
         {
@@ -101,8 +101,8 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         }
 
         /// <summary>
-        /// Each record is saved without flushing and then evicted before the single flush that
-        /// follows the loop.
+        /// Each record is saved without flushing and stays in the session until the single flush
+        /// that follows the loop.
         /// </summary>
         public void Insertar(List<T> registros)
         {
