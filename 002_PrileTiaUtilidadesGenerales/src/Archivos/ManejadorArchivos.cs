@@ -102,9 +102,6 @@ namespace PrileTia.Utilidades.Generales.Archivos
             bool copiarSubDirectorios)
         {
             var dir = new DirectoryInfo(nombreDirectorioOrigen);
-            // Subdirectories are listed before the existence check, so a missing source fails in
-            // this call and not with the message below.
-            var dirs = dir.GetDirectories();
 
             // Si el directorio origen no existe lanza una excepción.
             if (!dir.Exists)
@@ -112,6 +109,7 @@ namespace PrileTia.Utilidades.Generales.Archivos
                 throw new DirectoryNotFoundException(
                     string.Format(CultureInfo.CurrentCulture, "El directorio {0} no existe.", nombreDirectorioOrigen));
             }
+            var dirs = dir.GetDirectories();
 
             // Si el directorio destino no existe lo crea. 
             if (!Directory.Exists(nombreDirectorioDestino))
@@ -355,22 +353,20 @@ namespace PrileTia.Utilidades.Generales.Archivos
             using (Process p = new Process())
             {
                 p.StartInfo.FileName = rutaManejador;
-                p.StartInfo.Arguments = rutaArchivoBloqueado;
+                p.StartInfo.Arguments = "\"" + rutaArchivoBloqueado + "\"";
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.RedirectStandardOutput = true;
-                // The argument is passed unquoted, so a path with spaces reaches the tool as
-                // several arguments.
                 p.Start();
 
+                // The output is read before waiting, so a tool that fills the pipe buffer doesn't block.
+                string salida = p.StandardOutput.ReadToEnd();
                 if (!p.HasExited)
                 {
                     p.Refresh();
-                    // With redirected output, waiting before reading can block if the tool fills
-                    // the output buffer.
                     p.WaitForExit();
                 }
 
-                return p.StandardOutput.ReadToEnd();
+                return salida;
             }
         }
 

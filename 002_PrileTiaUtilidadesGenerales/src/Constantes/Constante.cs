@@ -182,8 +182,8 @@ namespace PrileTia.Utilidades.Generales.Constantes
 
         /// <summary>
         /// Builds a new culture on every call, so changes made by one caller never leak to another.
-        /// It keeps es-CO names and formats but forces 24-hour times and a dot as the decimal
-        /// separator. For example, 1234.5 parses and prints with "." and 14:05 shows as "14:05".
+        /// It keeps es-CO names and formats but forces 24-hour times, a dot as the decimal
+        /// separator and a comma as the group separator. For example, 1234.5 parses and prints with "." and 14:05 shows as "14:05".
         /// </summary>
         public static CultureInfo CultureInfoGeneral()
         {
@@ -191,6 +191,7 @@ namespace PrileTia.Utilidades.Generales.Constantes
             cultureInfo.DateTimeFormat.ShortTimePattern = "HH:mm";
             cultureInfo.DateTimeFormat.LongTimePattern = "HH:mm:ss";
             cultureInfo.NumberFormat.NumberDecimalSeparator = ".";
+            cultureInfo.NumberFormat.NumberGroupSeparator = ",";
             return cultureInfo;
         }
 

@@ -146,8 +146,8 @@ namespace PrileTia.Utilidades.Generales.Excepciones
                     _mensaje = mensaje;
 
                     bool crearLogOk = true;
-                    // The source check uses the fixed name "PrileTia Net". The entry itself is
-                    // written under origenEvento.
+                    // The entry is written under the registered source "PrileTia Net"; the origin
+                    // leads the message.
                     if (!EventLog.SourceExists("PrileTia Net"))
                     {
                         crearLogOk = CrearLog("PrileTia Net");
@@ -155,7 +155,7 @@ namespace PrileTia.Utilidades.Generales.Excepciones
                     if (crearLogOk)
                     {
                         // The Source must be set before WriteEntry.
-                        el.Source = this.Origen;
+                        el.Source = "PrileTia Net";
                         el.WriteEntry(this.Mensaje, EventLogEntryType.Error);
                     }
                 }
@@ -187,7 +187,7 @@ namespace PrileTia.Utilidades.Generales.Excepciones
 					}
 					if(crearLogOk)
 					{
-						el.Source = this.Origen;
+						el.Source = "PrileTia Net";
 						el.WriteEntry(this.Mensaje, EventLogEntryType.Error);
 					}
 				}
@@ -219,7 +219,7 @@ namespace PrileTia.Utilidades.Generales.Excepciones
                     }
                     if (crearLogOk)
                     {
-                        el.Source = this.Origen;
+                        el.Source = "PrileTia Net";
                         el.WriteEntry(this.Mensaje, this._tipo);
                     }
                 }

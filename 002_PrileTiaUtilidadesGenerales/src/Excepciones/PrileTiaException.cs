@@ -6,7 +6,7 @@ using PrileTia.Utilidades.Generales.Enumeraciones;
 namespace PrileTia.Utilidades.Generales.Excepciones
 {
     /// <summary>
-    /// Every constructor forwards only the message and inner exception, so construction logs
+    /// Every constructor forwards to the base constructor of the same form, so construction logs
     /// through the base class.
     /// </summary>
     [Serializable()]
@@ -19,10 +19,10 @@ namespace PrileTia.Utilidades.Generales.Excepciones
             : base(mensaje, e) { }
 
         public PrileTiaRegNegException(string origenParametro, string mensaje, Exception e)
-            : base(mensaje, e) { }
+            : base(origenParametro, mensaje, e) { }
 
         public PrileTiaRegNegException(string origenParametro, string mensaje, TIPOSMENSAJELOG tipoMensaje, Exception e)
-            : base(mensaje, e) { }
+            : base(origenParametro, mensaje, tipoMensaje, e) { }
     }
 
 	/// <summary>
@@ -43,7 +43,7 @@ namespace PrileTia.Utilidades.Generales.Excepciones
         public PrileTiaException(string mensaje, Exception e)
             : base(mensaje, e) 
         {
-            this.RegistrarExcepcionEventLog(mensaje);
+            RegistrarExcepcionEventLog("PrileTia.Net", mensaje, TIPOSMENSAJELOG.Error, e);
         }
 
         public PrileTiaException(string origenParametro, string mensaje, Exception e)

@@ -255,7 +255,7 @@ namespace PrileTia.Utilidades.Generales.Extenciones
                     {
                         nombreCampoError = nombreCampoError,
                         fila = index,
-                        mensajeError = string.Format("Campo es requerido ", index)
+                        mensajeError = string.Format("Campo es requerido en la fila {0}", index)
                     };
 
                     // Errors are added from parallel threads, so the list is locked while adding.
@@ -331,9 +331,7 @@ namespace PrileTia.Utilidades.Generales.Extenciones
 
                 if (valor != null)
                 {
-                    // Convert.ChangeType needs the value to be IConvertible; other types throw
-                    // here.
-                    conValor = (string)Convert.ChangeType(valor, typeof(string));
+                    conValor = Convert.ToString(valor);
                 }
                 else
                 {
@@ -341,7 +339,7 @@ namespace PrileTia.Utilidades.Generales.Extenciones
                 }
 
 
-                input = Regex.Replace(input, patronMod, conValor ?? string.Empty);
+                input = Regex.Replace(input, patronMod, (conValor ?? string.Empty).Replace("$", "$$"));
             }
 
             return input;

@@ -65,7 +65,7 @@ namespace PrileTia.Utilidades.Generales.Extenciones
                                 }
 
                             }
-                            catch (FormatException ex)
+                            catch (Exception ex) when (ex is FormatException || ex is OverflowException || ex is InvalidCastException)
                             {
                                 throw ex;
                             }

@@ -53,10 +53,9 @@ namespace PrileTia.Utilidades.Generales.Extenciones
                 // AbstractValidator<Poliza> gives Poliza.
                 if (typeof(T) == TypeExtencion.RecuperarTipoGenerico(tipo.BaseType))
                 {
-                    // Takes the first public method named Validate, whichever overload the
-                    // reflection order returns first.
+                    // Takes the public Validate overload that receives the record itself.
                     MethodInfo metodo = tipo.GetMethods()
-                                .Where(c => c.Name == "Validate").FirstOrDefault();
+                                .Where(c => c.Name == "Validate" && c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType == typeof(T)).FirstOrDefault();
 
                     // Requires a public parameterless constructor on the validator type.
                     FluentValidation.IValidator<T> validador = Activator.CreateInstance(tipo)

@@ -48,7 +48,7 @@ namespace PrileTia.Utilidades.Generales.Seguridad
             configurarIV();
 
             ICryptoTransform encryptor = _algoritmo.CreateEncryptor();
-            byte[] mensajeBytes = Encoding.Default.GetBytes(texto);
+            byte[] mensajeBytes = Encoding.UTF8.GetBytes(texto);
             MemoryStream cryptoStream = new MemoryStream();
             CryptoStream buffer = new CryptoStream(cryptoStream, encryptor, CryptoStreamMode.Write);
 

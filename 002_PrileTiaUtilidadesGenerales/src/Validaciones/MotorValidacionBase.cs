@@ -71,11 +71,12 @@ namespace PrileTia.Utilidades.Generales.Validaciones
 
                     try
                     {
-                        var metodoParaEjecutar = Delegate.CreateDelegate(typeof(ProcValidacion), this, metodoItem, false);
+                        var metodoParaEjecutar = Delegate.CreateDelegate(typeof(ProcValidacion), this, metodoItem, true);
                         _listadoReglas.Add(prioridad, metodoParaEjecutar);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        throw new ArgumentException(string.Format("La regla {0} con prioridad {1} no se pudo registrar.", metodoItem.Name, prioridad), ex);
                     }
                 }
             }

@@ -35,6 +35,20 @@ namespace PrileTia.Tests.Utilidades
             ManejadorArchivos.BorradoArchivos(new DirectoryInfo(Path.Combine(destino, "sub")), "*.txt");
             Assert.Null(ManejadorArchivos.ObtenerListaArchivos(destino, "*.txt"));
             Assert.Throws<PrileTiaException>(() => ManejadorArchivos.ObtenerArchivosDirectorio(Path.Combine(_raiz, "no"), "*"));
+            Assert.Contains("no existe", Assert.Throws<DirectoryNotFoundException>(() => ManejadorArchivos.CopiarDirectorio(Path.Combine(_raiz, "no"), destino, true)).Message);
+        }
+
+        [Fact]
+        public void ObtenerProcesodelArchivo_LeeTodaLaSalidaDeLaHerramienta()
+        {
+            Directory.CreateDirectory(_raiz);
+            string archivo = Path.Combine(_raiz, "con espacio.txt");
+            File.WriteAllText(archivo, new string('x', 200000));
+
+            var lectura = System.Threading.Tasks.Task.Run(() => ManejadorArchivos.ObtenerProcesodelArchivo(archivo, "cat"));
+
+            Assert.True(lectura.Wait(20000));
+            Assert.Equal(200000, lectura.Result.Length);
         }
 
         [Fact]

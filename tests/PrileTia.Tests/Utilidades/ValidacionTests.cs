@@ -49,6 +49,17 @@ namespace PrileTia.Tests.Utilidades
         private void Tercera() { Orden += "3"; }
     }
 
+    public class MotorDuplicado : MotorValidacionBase<ResultadoValidacionBasic>
+    {
+        public MotorDuplicado() : base(new ResultadoValidacionBasic()) { }
+
+        [MetodoValidacion(1)]
+        private void Una() { }
+
+        [MetodoValidacion(1)]
+        private void Otra() { }
+    }
+
     public class ValidacionTests
     {
         [Fact]
@@ -95,6 +106,7 @@ namespace PrileTia.Tests.Utilidades
             Assert.Equal("Segunda", resultado.regla);
             Assert.Equal("fallo en la segunda", resultado.mensaje);
             Assert.Equal("12", falla.Orden);
+            Assert.Throws<ArgumentException>(() => new MotorDuplicado());
         }
 
         [Fact]

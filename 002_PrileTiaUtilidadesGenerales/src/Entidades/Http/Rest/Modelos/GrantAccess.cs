@@ -34,7 +34,7 @@ namespace PrileTia.Utilidades.Generales.Entidades.Http.Rest.Modelos
         public string refresh_token { get; set; }
 
         /// <summary>
-        /// The argument replaces the stored parameters. Calling without one clears any dictionary
+        /// The argument replaces the stored parameters. Calling without one keeps the dictionary
         /// given to the constructor.
         /// </summary>
         public List<KeyValuePair<string, string>> ToKeyValuePair(Dictionary<string, string> parametros = null)
@@ -42,7 +42,8 @@ namespace PrileTia.Utilidades.Generales.Entidades.Http.Rest.Modelos
             Type objeto = typeof(GrantAccess);
             var lstKeyValues = new List<KeyValuePair<string, string>>();
 
-            _parametros = parametros;
+            if (parametros != null)
+                _parametros = parametros;
             // With no parameters, every public property with a non-empty text value is sent under
             // its own name. For example grant_type=password and UserName=x.
             if (_parametros == null || !_parametros.Any())
