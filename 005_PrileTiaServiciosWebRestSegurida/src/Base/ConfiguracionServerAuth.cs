@@ -108,7 +108,8 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.Base
             {
                 AuthenticationMode = AuthenticationMode.Active,
                 AuthorizeEndpointPath = new PathString("/api/Account/Auth"),
-                AllowInsecureHttp = true, // Varible en Produccion
+                // Solo sin TLS (pruebas, un host local): appSettings owin:AllowInsecureHttp = true
+                AllowInsecureHttp = "true".Equals(System.Configuration.ConfigurationManager.AppSettings["owin:AllowInsecureHttp"], StringComparison.OrdinalIgnoreCase),
                 TokenEndpointPath = new PathString("/api/Account/Token"),
                 AccessTokenExpireTimeSpan = TimeSpan.FromMinutes(10),
                 Provider = provider,

@@ -3,6 +3,7 @@ using PrileTia.Utilidades.AdminLog;
 using PrileTia.Utilidades.Generales;
 using System;
 using System.IO;
+using System.Text;
 using System.Web;
 using Constante = PrileTia.Utilidades.Generales.Constantes.Constante;
 
@@ -218,9 +219,10 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.Log
             {
                 foreach (string key in current_request.Headers.AllKeys)
                 {
-                    // The Authorization header is left out so credentials are not written to the
-                    // log; user-agent is logged on its own.
-                    if (key != "Authorization" && key != "user-agent")
+                    // The Authorization and Cookie headers are left out, whatever their case, so
+                    // credentials are not written to the log; user-agent is logged on its own.
+                    if (!key.Equals("Authorization", StringComparison.OrdinalIgnoreCase) && !key.Equals("Cookie", StringComparison.OrdinalIgnoreCase)
+                        && !key.Equals("User-Agent", StringComparison.OrdinalIgnoreCase))
                     {
                         headers += string.Format("{0}={1}&", key, current_request.Headers.Get(key));
                     }
@@ -247,7 +249,7 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.Log
                     // Rewinds before and after reading so the body stays readable for the rest of
                     // the pipeline.
                     current_request.InputStream.Position = 0;
-                    using (StreamReader stream = new StreamReader(current_request.InputStream))
+                    using (StreamReader stream = new StreamReader(current_request.InputStream, Encoding.UTF8, true, 1024, true))
                     {
                         payload = stream.ReadToEnd();
                     }

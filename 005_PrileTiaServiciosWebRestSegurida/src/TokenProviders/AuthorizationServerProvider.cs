@@ -237,14 +237,28 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.TokenProviders
             if (autenticacion != null)
             {
                 /* La autenticación se realiza de acuerdo a RFC 2616 (Autenticación Basica) */
-                AuthenticationHeaderValue headAutent = AuthenticationHeaderValue.Parse(autenticacion);
+                AuthenticationHeaderValue headAutent;
+                if (!AuthenticationHeaderValue.TryParse(autenticacion, out headAutent))
+                {
+                    mensajeError = "El header de autorizacion no es valido";
+                    return null;
+                }
                 if (headAutent.Scheme.Equals("basic", StringComparison.OrdinalIgnoreCase))
                 {
                     if (headAutent.Parameter != null)
                     {
                         /* La información va en base 64 en el parámetro, primero decodificamos de Base64 */
                         var codificador = System.Text.Encoding.GetEncoding("iso-8859-1");
-                        var infoRaw = codificador.GetString(Convert.FromBase64String(headAutent.Parameter));
+                        string infoRaw;
+                        try
+                        {
+                            infoRaw = codificador.GetString(Convert.FromBase64String(headAutent.Parameter));
+                        }
+                        catch (FormatException ex)
+                        {
+                            mensajeError = ex.Message;
+                            return null;
+                        }
                         /* La estructura es del tipo: SOATIntermediario:XXXXXXXX */
                         int sepPos = infoRaw.IndexOf(':');
                         if (sepPos < 0)
@@ -270,7 +284,10 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.TokenProviders
             ctrlTkMsg += DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "; Iniciando Validación" + '\n';
             string userId = string.Empty;
             bool requierePassword = true;
-            if (context.Request.Query.ToList().Any(c => c.Key == "userId"))
+            /* Solo una petición autenticada antes (bearer) por el mismo usuario omite la clave */
+            var previo = context.Request.User;
+            if (context.Request.Query.ToList().Any(c => c.Key == "userId") && previo != null && previo.Identity.IsAuthenticated
+                && previo.Identity.Name == context.Request.Query["userId"])
             {
                 userId = context.Request.Query["userId"];
                 requierePassword = false;

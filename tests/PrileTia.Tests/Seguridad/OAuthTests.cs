@@ -168,8 +168,9 @@ namespace PrileTia.Tests.Seguridad
             Assert.Contains("error=se+requiere+el+codigo+de+estado", sinState.Response.Headers["Location"]);
             var claveMala = await Enviar(_servidor, "GET", ruta + "&state=s", null, Basic(usuario, "otra"));
             Assert.Contains("error=usuario+no+es+valido", claveMala.Response.Headers["Location"]);
-            var sinBasic = await Enviar(_servidor, "GET", ruta + "&state=s");
-            Assert.Contains("error=Se+requiere+autenticacion+basica", sinBasic.Response.Headers["Location"]);
+            foreach (var sinBasic in new[] { await Enviar(_servidor, "GET", ruta + "&state=s"), await Enviar(_servidor, "GET", ruta + "&state=s&userId=" + usuario),
+                                             await Enviar(_servidor, "GET", ruta + "&state=s", null, "Basic ###") })
+                Assert.Contains("error=Se+requiere+autenticacion+basica", sinBasic.Response.Headers["Location"]);
         }
 
         [Fact]

@@ -50,7 +50,8 @@ namespace PrileTia.Tests.Sitio
             Assert.Equal("invalid_grant", (string)(await Sitio.Json(malo))["error"]);
 
             string ruta = "api/Account/Auth?response_type=code&client_id=AppPagos&redirect_uri=" + WebUtility.UrlEncode(Sitio.Cliente.BaseAddress.ToString());
-            Assert.Equal(HttpStatusCode.Found, (await Sitio.Get(ruta + "&userId=admin")).StatusCode);
+            Assert.Contains("error=", (await Sitio.Get(ruta + "&userId=admin")).Headers.Location.Query);
+            Assert.Contains("code=", (await Sitio.Get(ruta + "&userId=admin", await Sitio.Token())).Headers.Location.Query);
             var pedido = new HttpRequestMessage(HttpMethod.Get, ruta + "&state=xyz");
             pedido.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("codigo:Codigo#2026")));
             var autorizar = await Sitio.Cliente.SendAsync(pedido);
