@@ -80,7 +80,7 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DTOs
         }
         public override int GetHashCode()
         {
-            return (Id + "|" + Secret).GetHashCode();
+            return (Id + string.Empty).GetHashCode();
         }
 
     }

@@ -50,7 +50,7 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DTOs
         }
         public override int GetHashCode()
         {
-            return (Id+"|"+Name).GetHashCode();
+            return (Id + string.Empty).GetHashCode();
         }
         
     }

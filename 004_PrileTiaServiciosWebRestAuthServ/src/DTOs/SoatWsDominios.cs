@@ -34,7 +34,7 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DTOs
 
         public override int GetHashCode()
         {
-            return (id + "|" + ip).GetHashCode();
+            return id.GetHashCode();
         }
     }
 
@@ -58,7 +58,7 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DTOs
 
         public override int GetHashCode()
         {
-            return (id + "|" + metodo).GetHashCode();
+            return id.GetHashCode();
         }
     }
 }

@@ -43,9 +43,11 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.Util
             lock (_lock)
             {
                 try { 
-                    _container = _builder.Build();
+                    if (_container == null)
+                        _container = _builder.Build();
                 } 
-                catch (Exception) {
+                catch (Exception ex) {
+                    throw new InvalidOperationException("No se pudo construir el contenedor", ex);
                  }
             }
         }

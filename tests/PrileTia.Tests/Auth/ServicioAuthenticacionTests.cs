@@ -49,7 +49,9 @@ namespace PrileTia.Tests.Auth
                 Assert.Null(servicio.FindUser(usuario.UserName, "otra"));
                 Assert.Equal(cliente.Id, servicio.FindAppClient(cliente.Id, "secreto", usuario.UserName).Id);
                 Assert.Equal(rol.Id, servicio.RepositorioAuthRest.GetRolesUsuarioInfoRol(porId).Single().Id);
-                Assert.Contains(servicio.FindAppUsers(cliente), u => u.Id == usuario.Id);
+                var otro = new User { UserName = Nuevo("otro"), RolesUser = new List<Role>(), ClientId = CrearCliente(servicio, Nuevo("app")).Name };
+                Assert.True((await servicio.UserManagment.CreateAsync(otro, "Clave123")).Succeeded);
+                Assert.Equal(new[] { usuario.Id }, servicio.FindAppUsers(cliente).Select(u => u.Id));
                 Assert.Contains(servicio.ListUsers(), u => u.Id == usuario.Id && u.appClient.Id == cliente.Id);
             }
             using (var servicio = ServicioAuthenticacion.Crear())
@@ -170,6 +172,7 @@ namespace PrileTia.Tests.Auth
                 Assert.True(ws.AddIp(soatIp).procesadoExitoso);
                 string nombre = Nuevo("ws");
                 Assert.True(ws.AddUsuario(new SoatWsUsuarios { userName = nombre.ToUpper(), password = "clave-ws", idIp = soatIp.id, snHabilitado = 1 }).procesadoExitoso);
+                Assert.Equal("registro ya existe", ws.AddUsuario(new SoatWsUsuarios { userName = nombre, password = "otra" }).mensaje);
 
                 var usuario = servicio.FindUserWs(nombre);
                 Assert.NotEqual("clave-ws", usuario.password);

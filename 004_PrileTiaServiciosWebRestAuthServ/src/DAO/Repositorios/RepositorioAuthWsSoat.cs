@@ -262,7 +262,7 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DAO.Repositorios
             try
             {
                 _registro.userName = _registro.userName.ToLower();
-                if (Permisos.Exists(c => c.userName == _registro.userName ))
+                if (Usuarios.Exists(c => c.userName == _registro.userName ))
                     throw new Exception("registro ya existe");
                 if (_registro.clientId == "-999")
                     _registro.clientId = null;
@@ -406,11 +406,11 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DAO.Repositorios
                             .ToList();
                 if (list.Any())
                 {
-                    bool lbTodos = list.Where(c => c.method == "*").Any();
+                    bool lbTodos = list.Where(c => c.method == "*" && c.validar).Any();
                     if (lbTodos)
                         ldValida = true;
                     else
-                        ldValida = list.Where(c => metodo.ToUpper().Contains(c.method.ToUpper().Trim() )).Any ();
+                        ldValida = list.Where(c => c.validar && metodo.ToUpper().Contains(c.method.ToUpper().Trim() )).Any ();
 
                 }
             }

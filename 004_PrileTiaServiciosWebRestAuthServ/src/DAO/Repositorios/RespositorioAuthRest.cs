@@ -113,6 +113,7 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.DAO.Repositorios
         {
             return (from UserssAppClients in Session.Query<UserAppClient>()
                     join users in Session.Query<User>() on UserssAppClients.UserId equals users.Id
+                    where UserssAppClients.ClientId == appClient.Id
                     select users).ToList();
         }
 
