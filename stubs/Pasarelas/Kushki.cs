@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 using Newtonsoft.Json;
@@ -107,7 +108,7 @@ namespace Pasarelas
             bool aprobado = !(token.cardNumber ?? string.Empty).EndsWith("0002");
             token.status = aprobado ? "approvedTransaction" : "declinedTransaction";
             token.ticketNumber = aprobado ? NuevoNumero() : null;
-            _http.PostAsync(SitioUrl + "api/pms/GetConfirmKushkiPayment", new StringContent(JsonConvert.SerializeObject(new { purchaseCode = token.purchaseCode, status = token.status, ticketNumber = token.ticketNumber, code = aprobado ? null : "K006" }), Encoding.UTF8, "application/json")).Wait();
+            _http.PostAsync(SitioUrl + "api/pms/GetConfirmKushkiPayment", Firmar(new StringContent(JsonConvert.SerializeObject(new { purchaseCode = token.purchaseCode, status = token.status, ticketNumber = token.ticketNumber, code = aprobado ? null : "K006" }), Encoding.UTF8, "application/json"))).Wait();
             if (aprobado)
                 Json(contexto, 201, new { ticketNumber = token.ticketNumber });
             else
@@ -149,9 +150,22 @@ namespace Pasarelas
                 { "token", token.token }, { "status", token.status }, { "transactionCycle", "1" },
                 { "created", DateTime.Now.ToString("s") }, { "bankId", token.bankId }, { "returnCode", aprobado ? "00" : "05" }
             };
-            _http.PostAsync(SitioUrl + "Kushki/ConfirmTransaction", new FormUrlEncodedContent(aviso)).Wait();
+            _http.PostAsync(SitioUrl + "Kushki/ConfirmTransaction", Firmar(new FormUrlEncodedContent(aviso))).Wait();
             contexto.Response.Redirect(token.callbackUrl + "?token=" + token.token);
             contexto.Response.Close();
+        }
+
+        /// <summary>Kushki signs its posts to the site: X-Kushki-Signature is the lowercase hex HMAC-SHA256, keyed with the private merchant id, of the body, a dot and X-Kushki-Id.</summary>
+        private static HttpContent Firmar(HttpContent contenido)
+        {
+            string id = NuevoNumero();
+            using (var hmac = new HMACSHA256(Encoding.ASCII.GetBytes(IdPrivado)))
+            {
+                byte[] firma = hmac.ComputeHash(Encoding.ASCII.GetBytes(contenido.ReadAsStringAsync().Result + "." + id));
+                contenido.Headers.Add("X-Kushki-Id", id);
+                contenido.Headers.Add("X-Kushki-Signature", BitConverter.ToString(firma).Replace("-", string.Empty).ToLowerInvariant());
+            }
+            return contenido;
         }
 
         private static string NuevoNumero()

@@ -148,11 +148,14 @@ namespace PrileTia.Web.PaymentsServer.Controllers
                 {
                     Response.Redirect(response.redirectUrl);
                 }
+                else
+                    Response.Redirect(Url.Action("ErrorTransaction"));
             }
-            catch (Exception exc)
+            catch (Exception exc) when (!(exc is ThreadAbortException))
             {
                 var log = new LogProd();
                 log.AgregarMensajeLogBuilder("ProcessPsePayment", typeof(ERROR), exc);
+                Response.Redirect(Url.Action("ErrorTransaction"));
             }
         }
 
@@ -174,7 +177,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
                 sbHtml.Append("</head><body onload=\"document.form1.submit();\">");
 
                 sbHtml.Append("<form name=\"form1\" method=\"post\" action=\"" + responseData["urlResponse"] + "\" >");
-                sbHtml.Append(string.Format("<input name=\"{0}\" type=\"hidden\" value=\"{1}\">","data", responseData["data"]));
+                sbHtml.Append(string.Format("<input name=\"{0}\" type=\"hidden\" value=\"{1}\">","data", HttpUtility.HtmlAttributeEncode(responseData["data"].ToString())));
                 sbHtml.Append("</form>");
                 sbHtml.Append("</body></html>");
 
@@ -194,6 +197,14 @@ namespace PrileTia.Web.PaymentsServer.Controllers
         {
             try
             {
+                /* Solo se acepta el aviso firmado por Kushki con la llave privada del comercio */
+                string cuerpo = new StreamReader(Request.InputStream).ReadToEnd();
+                Request.InputStream.Position = 0;
+                if (!KushkiHelper.ValidSignature(Request.Headers["X-Kushki-Id"], cuerpo, Request.Headers["X-Kushki-Signature"]))
+                {
+                    Response.StatusCode = 401;
+                    return;
+                }
                 var kushkiHelper = KushkiHelper.getInstance();
                 var token = Request.Form["token"];
                 var DTR = kushkiHelper.GetKushkiDataResponseDTO(token);
@@ -219,12 +230,21 @@ namespace PrileTia.Web.PaymentsServer.Controllers
                     requestConfirm.ContentLength = data.Length;
                     requestConfirm.ContentType = "text/xml; charset=utf-8";
 
-                    Stream requestStream = requestConfirm.GetRequestStream();
-                    requestStream.Write(data, 0, data.Length);
+                    HttpWebResponse response;
+                    try
+                    {
+                        using (Stream requestStream = requestConfirm.GetRequestStream())
+                            requestStream.Write(data, 0, data.Length);
+                        response = requestConfirm.GetResponse() as HttpWebResponse;
+                    }
+                    catch (WebException ex)
+                    {
+                        /* Un error o un tiempo agotado del comercio se reintenta */
+                        response = ex.Response as HttpWebResponse;
+                    }
+                    response?.Close();
 
-                        var response = requestConfirm.GetResponse() as HttpWebResponse;
-
-                        if (response.StatusCode == HttpStatusCode.OK)
+                        if (response != null && response.StatusCode == HttpStatusCode.OK)
                         {
                             tryAgain = false;
                         }
@@ -237,6 +257,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
                 }
                 catch (Exception exc)
                 {
+                Response.StatusCode = 500;
                 var log = new LogProd();
                 log.AgregarMensajeLogBuilder("ConfirmTransaction", typeof(ERROR), exc);
             }

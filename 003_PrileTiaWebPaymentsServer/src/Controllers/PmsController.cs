@@ -211,6 +211,11 @@ namespace PrileTia.Web.PaymentsServer.Controllers
 			try
 			{
 				var body = Request.Content.ReadAsStringAsync().Result;
+				// Solo se acepta el aviso firmado por Kushki con la llave privada del comercio
+				string kushkiId = Request.Headers.Contains("X-Kushki-Id") ? Request.Headers.GetValues("X-Kushki-Id").First() : null;
+				string firma = Request.Headers.Contains("X-Kushki-Signature") ? Request.Headers.GetValues("X-Kushki-Signature").First() : null;
+				if (!KushkiHelper.ValidSignature(kushkiId, body, firma))
+					return Request.CreateResponse(HttpStatusCode.Unauthorized, "Firma no valida");
 				var instancePaymentGateway = new KushkiPayment();
 				instancePaymentGateway.GetPaymentProcessConfirm(body);
 				return Request.CreateResponse(HttpStatusCode.OK, "Ok");
@@ -281,6 +286,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
 
 		[HttpPost]
 		[Route("TestDB")]
+		[SessionAuthorize(Roles = "rol-adminPayment")]
 		public System.Web.Http.Results.JsonResult<String> TestDB()
 		{
 			var result = PrileTia.Web.PaymentsServer.Helpers.Helper.TestAutorizationCodeMasivo();

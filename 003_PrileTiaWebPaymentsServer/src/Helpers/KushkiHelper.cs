@@ -30,17 +30,11 @@ namespace PrileTia.Web.PaymentsServer.Helpers
     public class KushkiHelper
     {
         /// <summary>
-        /// Created lazily in getInstance; there is no locking, so two threads arriving first can
-        /// each build an instance and each fetch the bank list.
+        /// Created lazily in getInstance, under a lock, so the bank list is fetched once.
         /// </summary>
         private static KushkiHelper _instance = null;
+        private static readonly object _lockInstance = new object();
         private List<KushkiBankModel> bankList = null;
-        /// <summary>
-        /// Holds the result of ProcessPseConfirmTransaction for the notification thread. It is
-        /// shared by every caller of the singleton, so a second SendConfirmNotification before the
-        /// thread reads it replaces what is sent.
-        /// </summary>
-        private Dictionary<string, object> _ksr = null;
 
         private static KushkiServices GetService()
         {
@@ -89,9 +83,12 @@ namespace PrileTia.Web.PaymentsServer.Helpers
 
         public static KushkiHelper getInstance()
         {
-            if (_instance == null)
+            lock (_lockInstance)
             {
-                _instance = new KushkiHelper();
+                if (_instance == null)
+                {
+                    _instance = new KushkiHelper();
+                }
             }
             return _instance;
         }
@@ -131,53 +128,60 @@ namespace PrileTia.Web.PaymentsServer.Helpers
         }
 
         /// <summary>
-        /// Returns at once; the POST to the confirm URL runs on a separate thread that nothing
-        /// waits on or joins.
+        /// Returns at once; the POST of this result to the confirm URL runs on a separate thread
+        /// that nothing waits on or joins.
         /// </summary>
         internal void SendConfirmNotification(Dictionary<string, object> ksr)
         {
-            _ksr = ksr;
-            var notify = new System.Threading.ThreadStart(NotifyCommerce);
+            var notify = new System.Threading.ThreadStart(() => NotifyCommerce(ksr));
             var thNotify = new System.Threading.Thread(notify);
             thNotify.Start();
         }
         /// <summary>
         /// Retries the confirmation POST up to maxTries times, sleeping
-        /// timeWaitConfirmPaymentFromPP milliseconds after each non-200 reply.
+        /// timeWaitConfirmPaymentFromPP milliseconds after each non-200 reply, error or timeout.
         /// </summary>
-        private void NotifyCommerce()   
+        private void NotifyCommerce(Dictionary<string, object> ksr)   
         {
             bool sendNotification = true;
             // Both settings are required: int.Parse throws if either is missing or not a number.
             int timeWait = int.Parse(ConfigurationManager.AppSettings["timeWaitConfirmPaymentFromPP"]);
             int maxTries = int.Parse(ConfigurationManager.AppSettings["maxTries"]);
             int numTries = 0;
-            byte[] data = System.Text.Encoding.UTF8.GetBytes(_ksr["data"].ToString());
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(ksr["data"].ToString());
             // A dictionary built with only "urlResponse" has no "urlConfirm" key, so this indexer
             // throws KeyNotFoundException rather than ending the loop.
-            while (sendNotification && numTries < maxTries && _ksr["urlConfirm"] != null)
+            while (sendNotification && numTries < maxTries && ksr["urlConfirm"] != null)
             {
-                var request = WebRequest.Create(_ksr["urlConfirm"].ToString()) as HttpWebRequest;
+                var request = WebRequest.Create(ksr["urlConfirm"].ToString()) as HttpWebRequest;
                 // 10 000 ms per attempt.
                 request.Timeout = 10000;
                 request.Method = "POST";
                 request.ContentLength = data.Length;
                 request.ContentType = "text/xml; charset=utf-8";
-                using (Stream stream = request.GetRequestStream())
+                HttpWebResponse response;
+                try
                 {
-                    stream.Write(data, 0, data.Length);
-                    // GetResponse throws WebException for 4xx/5xx and timeouts, so in practice the
-                    // else branch and retry only run on other non-200 statuses, such as 204.
-                    HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-                    if (response.StatusCode == HttpStatusCode.OK)
+                    using (Stream stream = request.GetRequestStream())
                     {
-                        sendNotification = false;
+                        stream.Write(data, 0, data.Length);
                     }
-                    else
-                    {
-                        System.Threading.Thread.Sleep(timeWait);
-                        numTries = numTries + 1;
-                    }
+                    // GetResponse throws WebException for 4xx/5xx and timeouts; those are retried too.
+                    response = request.GetResponse() as HttpWebResponse;
+                }
+                catch (WebException ex)
+                {
+                    response = ex.Response as HttpWebResponse;
+                }
+                response?.Close();
+                if (response != null && response.StatusCode == HttpStatusCode.OK)
+                {
+                    sendNotification = false;
+                }
+                else
+                {
+                    System.Threading.Thread.Sleep(timeWait);
+                    numTries = numTries + 1;
                 }
             }
         }
@@ -216,7 +220,7 @@ namespace PrileTia.Web.PaymentsServer.Helpers
 
             // The stored response is keyed by the caller's token, which GetKushkiDataResponseDTO
             // later uses for lookup.
-            KushkiPseDataResponse respuesta = Newtonsoft.Json.JsonConvert.DeserializeObject<KushkiPseDataResponse>(response.Content);
+            KushkiPseDataResponse respuesta = Newtonsoft.Json.JsonConvert.DeserializeObject<KushkiPseDataResponse>(response.Content) ?? new KushkiPseDataResponse();
             KushkiDataResponseDTO dataPersiste2 = new KushkiDataResponseDTO
             {
                 idRecaudo = dataRequest.purchaseData.purchaseCode,
@@ -252,7 +256,7 @@ namespace PrileTia.Web.PaymentsServer.Helpers
             request.AddHeader("content-type", "application/json");
             request.AddHeader("Public-Merchant-Id", ConfigurationManager.AppSettings["KushkiPublicMerchantId"]);
             IRestResponse response = client.Execute(request);
-            KushkiPseShortResult respuesta = Newtonsoft.Json.JsonConvert.DeserializeObject<KushkiPseShortResult>(response.Content);
+            KushkiPseShortResult respuesta = Newtonsoft.Json.JsonConvert.DeserializeObject<KushkiPseShortResult>(response.Content) ?? new KushkiPseShortResult();
             // Returns the ticket number when there is one, otherwise the status text.
             if (!string.IsNullOrEmpty(respuesta.ticketNumber)) return respuesta.ticketNumber; else return respuesta.status;
         }
@@ -290,9 +294,8 @@ namespace PrileTia.Web.PaymentsServer.Helpers
             sr.codRespuesta = string.IsNullOrEmpty(kdr.code) ? kdr.codTransaction : kdr.code;
             sr.amount = drequest.totalAmmount;
             sr.iva = drequest.iva;
-            // FirstOrDefault returns null for a bank code that is not in the cached list, and
-            // reading .name then throws.
-            sr.bankName = string.IsNullOrEmpty(kdr.bankId) ? "" : bankList.Where(b => b.code == kdr.bankId).FirstOrDefault().name;
+            // A bank code missing from the cached list (or no list) gives an empty name.
+            sr.bankName = string.IsNullOrEmpty(kdr.bankId) ? "" : bankList?.Where(b => b.code == kdr.bankId).FirstOrDefault()?.name ?? "";
 
 
             Dictionary<string, object> result = new Dictionary<string, object>();

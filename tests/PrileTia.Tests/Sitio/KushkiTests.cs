@@ -105,7 +105,7 @@ namespace PrileTia.Tests.Sitio
             Assert.Contains("<idRecaudo>" + idRecaudo + "</idRecaudo>", confirmaciones);
             Assert.Equal(2, await Estado(idRecaudo));
 
-            var respuesta = await (await _navegador.GetAsync(regreso.Headers.Location)).Content.ReadAsStringAsync();
+            var respuesta = WebUtility.HtmlDecode(await (await _navegador.GetAsync(regreso.Headers.Location)).Content.ReadAsStringAsync());
             Assert.Contains("action=\"" + Pasarelas + "comercio/respuesta\"", respuesta);
             var resultado = Regex.Match(respuesta, "<KushkiServiceResponse>.*</KushkiServiceResponse>", RegexOptions.Singleline).Value;
             Assert.Contains("<status>declinedTransaction</status>", resultado);
@@ -118,6 +118,10 @@ namespace PrileTia.Tests.Sitio
         {
             Assert.Contains("<h2>Error en la transaccion</h2>", await _navegador.GetStringAsync("Kushki/ErrorTransaction"));
             Assert.Equal(HttpStatusCode.OK, (await _navegador.PostAsync("Kushki/Index", new StringContent(string.Empty))).StatusCode);
+            var aviso = new FormUrlEncodedContent(new Dictionary<string, string> { { "kushkiToken", "x" }, { "token", "x" }, { "status", "approvedTransaction" } });
+            Assert.Equal("/Kushki/ErrorTransaction", (await _navegador.PostAsync("Kushki/ProcessPsePayment", aviso)).Headers.Location.OriginalString);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await _navegador.PostAsync("Kushki/ConfirmTransaction", aviso)).StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, (await _navegador.PostAsync("Kushki/ConfirmTransaction", Sitio.Firmado(aviso))).StatusCode);
         }
     }
 }

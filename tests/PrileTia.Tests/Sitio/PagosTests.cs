@@ -104,10 +104,11 @@ namespace PrileTia.Tests.Sitio
             Assert.EndsWith("Kushki/initProcessPayment", (string)proceso["url"]);
             string idRecaudo = Regex.Match(WebUtility.HtmlDecode((string)proceso["dataSend"]), "<purchaseCode>([^<]*)</purchaseCode>").Groups[1].Value;
 
-            var aviso = await Sitio.Cliente.PostAsync("api/pms/GetConfirmKushkiPayment", new StringContent("{\"purchaseCode\":\"" + idRecaudo + "\",\"status\":\"approvedTransaction\",\"ticketNumber\":\"123456\"}", Encoding.UTF8, "application/json"));
+            var aviso = await Sitio.Cliente.PostAsync("api/pms/GetConfirmKushkiPayment", Sitio.Firmado(new StringContent("{\"purchaseCode\":\"" + idRecaudo + "\",\"status\":\"approvedTransaction\",\"ticketNumber\":\"123456\"}", Encoding.UTF8, "application/json")));
             Assert.Equal(HttpStatusCode.OK, aviso.StatusCode);
             Assert.Equal(1, (int)(await Pms("GetDataConfirm", token, JsonConvert.SerializeObject(idRecaudo)))["paymentConfirmResponse"]["transactionState"]);
-            Assert.Equal(HttpStatusCode.InternalServerError, (await Sitio.Cliente.PostAsync("api/pms/GetConfirmKushkiPayment", new StringContent("{}"))).StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, (await Sitio.Cliente.PostAsync("api/pms/GetConfirmKushkiPayment", Sitio.Firmado(new StringContent("{}")))).StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Sitio.Cliente.PostAsync("api/pms/GetConfirmKushkiPayment", new StringContent("{}"))).StatusCode);
 
             var sinValor = await Pagar(token, 0, 0, 0);
             Assert.False((bool)sinValor["success"]);
@@ -118,7 +119,8 @@ namespace PrileTia.Tests.Sitio
         [Fact]
         public async Task TestDB_GrabaYLeeCodigos()
         {
-            var respuesta = await Sitio.Post("api/pms/TestDB");
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Sitio.Post("api/pms/TestDB")).StatusCode);
+            var respuesta = await Sitio.Post("api/pms/TestDB", null, await Sitio.Token());
             Assert.StartsWith("100 de 100", JsonConvert.DeserializeObject<string>(await respuesta.Content.ReadAsStringAsync()));
         }
 

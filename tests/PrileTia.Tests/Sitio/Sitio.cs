@@ -4,6 +4,8 @@ using System.Configuration;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -39,6 +41,17 @@ namespace PrileTia.Tests.Sitio
             if (token != null)
                 pedido.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             return Cliente.SendAsync(pedido);
+        }
+
+        /// <summary>A post as Kushki signs it: HMAC-SHA256 of the body, a dot and X-Kushki-Id, keyed with the private merchant id.</summary>
+        public static HttpContent Firmado(HttpContent contenido)
+        {
+            using (var hmac = new HMACSHA256(Encoding.ASCII.GetBytes(ConfigurationManager.AppSettings["kushki:privateMerchantId"])))
+            {
+                contenido.Headers.Add("X-Kushki-Id", "1");
+                contenido.Headers.Add("X-Kushki-Signature", BitConverter.ToString(hmac.ComputeHash(Encoding.ASCII.GetBytes(contenido.ReadAsStringAsync().Result + ".1"))).Replace("-", "").ToLowerInvariant());
+            }
+            return contenido;
         }
 
         public static async Task<JObject> Json(HttpResponseMessage respuesta)
