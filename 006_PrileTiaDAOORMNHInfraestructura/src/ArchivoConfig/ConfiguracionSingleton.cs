@@ -80,7 +80,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.ArchivoConfig
             {
                 if (string.IsNullOrEmpty(pambiente))
                 {
-                    throw new ArgumentException("Se requiere un nombre de ambiente", pambiente);
+                    throw new ArgumentException("Se requiere un nombre de ambiente", nameof(pambiente));
                 }
                 ambiente = pambiente;
             }
@@ -99,7 +99,8 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.ArchivoConfig
         {
             // The file is loaded at most once; after any file-sourced element is present, later
             // calls return immediately.
-            if (listadoConfiguracionRepositorios.Any(c => c.origenFileConfig)) return;
+            lock (listadoConfiguracionRepositorios)
+                if (listadoConfiguracionRepositorios.Any(c => c.origenFileConfig)) return;
 
             RepositorioElementCollection repositorios = null;
             var configSection = ConfigurationManager.GetSection(seccion);

@@ -344,9 +344,8 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.ConfigMappingORM
 
         public override int GetHashCode()
         {
-            // The hash stays per instance, so equal items can hash differently and hash based
-            // lookups do not treat them as equal.
-            return base.GetHashCode();
+            // Hashes the connection name that Equals compares.
+            return GetNombreCnx().GetHashCode();
         }
 
         public virtual void GenerarClasesMapping()
@@ -492,7 +491,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.ConfigMappingORM
                 keyFactory = Guid.NewGuid().ToString();
 
             if (string.IsNullOrWhiteSpace(keyConfiguracion))
-                this.keyConfiguracion = this.configuracionXML.Name;
+                this.keyConfiguracion = this.configuracionXML?.Name;
 
             // For example keyFactory "A" and keyConfiguracion "Main" give "A_Main".
             nombreCnx = string.Format("{0}_{1}", keyFactory, keyConfiguracion);

@@ -207,7 +207,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.ConfiguracionORM
         //<retunrs></retunrs>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return GetNombreCnx().GetHashCode();
         }
     }
 

@@ -79,7 +79,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Respositorios
         }
         /// <summary>
         /// The stored transaction is always disposed and cleared, even if Commit throws, so the
-        /// next BeginTransaccion starts fresh.
+        /// next BeginTransaccion starts fresh; a failed Commit reaches the caller.
         /// </summary>
         public void CommitTransaccion()
         {
@@ -88,8 +88,9 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Respositorios
                 if (_transaccion != null)
                     _transaccion.Commit();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -171,11 +172,11 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Respositorios
                 commandType: commandType);
         }
         /// <summary>
-        /// The scalar is read and then discarded; no value is returned.
+        /// The scalar read, converted to Tout.
         /// </summary>
-        public void ExecuteScalar<Tout>(string sql, object? parametros = null, CommandType? commandType = CommandType.Text)
+        public Tout ExecuteScalar<Tout>(string sql, object? parametros = null, CommandType? commandType = CommandType.Text)
         {
-            GetConexion().ExecuteScalar<Tout>(
+            return GetConexion().ExecuteScalar<Tout>(
                 sql,
                 param: SetdbParams(parametros),
                 transaction: GetTransaction(),
@@ -289,7 +290,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Respositorios
                     typeof(TimeSpan),
                     typeof(Guid)
                 }.Contains(type)
-                || Convert.GetTypeCode(type) != TypeCode.Object
+                || Type.GetTypeCode(type) != TypeCode.Object
                 || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>)
                 && IsSimpleType(type.GetGenericArguments()[0]))
                 ;
@@ -314,10 +315,10 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Respositorios
             {
                 var param = _factory.CreateParameter();
                 param.ParameterName = $"@{nomCampo}";
-                param.Value = value;
+                param.Value = value ?? DBNull.Value;
                 // A null value carries no type, so the DbType is taken from the declared type. For
                 // example, int? maps to Int32, and string or Guid maps to AnsiString.
-                if (param.Value == null)
+                if (value == null)
                 {
                     Type tipoReal=SimpleType(tipoCampo);
                     if (tipoReal == typeof(string) || tipoReal == typeof(Guid))
@@ -358,11 +359,11 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Respositorios
             }
             else
             {
-                // An ExpandoObject's members are read as a dictionary. A member holding null would
-                // throw here, because its type is read with GetType.
+                // An ExpandoObject's members are read as a dictionary. A member holding null has no
+                // type to read and is sent as a text null.
                 var convertToEneric = parameters as IDictionary<string, object>;
                 foreach (string key in convertToEneric!.Keys)
-                    AddParameter(key, convertToEneric[key].GetType(), convertToEneric[key]);
+                    AddParameter(key, convertToEneric[key]?.GetType() ?? typeof(string), convertToEneric[key]);
             }            
         }
     }

@@ -22,6 +22,9 @@ namespace PrileTia.Tests.DAO
             Assert.Equal("MYSQL", ConfiguracionHelper.SetConfiguracionRepositorioFromName(null).MotorBD);
             string clave = "Pruebas.Repositorios.Producto";
             Assert.Equal("Pruebas", ConfiguracionHelper.SetConfiguracionRepositorioFromNameCnx(ref clave).Name);
+            ConfiguracionHelper.AgregarConfiguracionRepositorios("Pruebas", new RepositorioElement { Name = "Tienda.Datos", MotorBD = "MYSQL", connectionString = "Server=127.0.0.1;Database=tienda" });
+            string punteada = "Tienda.Datos.RepositorioTienda";
+            Assert.Equal("Tienda.Datos", ConfiguracionHelper.SetConfiguracionRepositorioFromNameCnx(ref punteada).Name);
             string vacia = "";
             Assert.Equal("default", ConfiguracionHelper.SetConfiguracionRepositorioFromNameCnx(ref vacia).Name);
             Assert.Equal("default", vacia);

@@ -22,6 +22,13 @@ namespace PrileTia.Tests.DAO
                 Assert.Equal(new[] { "d1" }, repo.Query<ProductoPrecio>("SELECT Nombre, Precio FROM Producto").Select(x => x.Nombre));
                 Assert.Equal(3m, repo.QueryFirstOrDefault<ProductoPrecio>("SELECT Nombre, Precio FROM Producto WHERE Nombre = @Nombre", new ProductoPrecio { Nombre = "d1" }).Precio);
                 Assert.Single(repo.Query("SELECT * FROM Producto"));
+
+                repo.Execute("INSERT INTO Producto (Nombre, Precio, CategoriaId) VALUES (@Nombre, @Precio, @CategoriaId)", new { Nombre = "d3", Precio = 6m, CategoriaId = (int?)null });
+                dynamic sinCategoria = new System.Dynamic.ExpandoObject();
+                sinCategoria.Nombre = "d4";
+                sinCategoria.CategoriaId = null;
+                repo.Execute("INSERT INTO Producto (Nombre, Precio, CategoriaId) VALUES (@Nombre, 7, @CategoriaId)", (object)sinCategoria);
+                Assert.Equal(2L, repo.ExecuteScalar<long>("SELECT COUNT(*) FROM Producto WHERE CategoriaId IS NULL AND Precio > @Dia", new { Dia = System.DayOfWeek.Friday }));
             }
         }
 

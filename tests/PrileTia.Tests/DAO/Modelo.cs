@@ -1,5 +1,6 @@
 using FluentNHibernate.Mapping;
 using PrileTia.DAO.ORM.NH.Infraestructura.ConfigMappingORM;
+using PrileTia.DAO.ORM.NH.Infraestructura.Constantes;
 using PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base;
 using PrileTia.Utilidades.Generales.Atributos;
 
@@ -72,6 +73,16 @@ namespace PrileTia.Tests.DAO
         {
             if (Configuracion.listadoClasesMapping.Count == 0)
                 AddLibreriaMapping(new[] { typeof(ProductoMap), typeof(CategoriaMap) });
+        }
+    }
+
+    /// <summary>A repository over RepositorioNHibernate built from a connection string of its own.</summary>
+    public class RepositorioPorCadena : RepositorioNHibernate
+    {
+        public RepositorioPorCadena() : base(ConfiguracionHelper.SetConfiguracionRepositorioFromName("Pruebas").connectionString + ";Connection Timeout=7", keyConfiguracion: null)
+        {
+            tipoMotorSQL = TIPO_MOTOR_SQL.MYSQL;
+            AddLibreriaMapping(new[] { typeof(ProductoMap), typeof(CategoriaMap) });
         }
     }
 

@@ -82,6 +82,7 @@ namespace PrileTia.Tests.DAO
                 var porSql = repo.Productos.GetList("SELECT Id, Nombre, Precio FROM Producto WHERE Precio >= :Precio ORDER BY Precio", new ParametroPrecio { Precio = 4 });
                 Assert.Equal(new[] { "agua", "leche" }, porSql.Select(x => x.Nombre));
                 Assert.Equal("leche", repo.Productos.QueryFirstOrDefault("SELECT Id, Nombre, Precio FROM Producto WHERE Precio > :Precio", new ParametroPrecio { Precio = 4 }).Nombre);
+                Assert.Equal("agua", repo.Productos.QueryFirstOrDefault("SELECT Id, Nombre, Precio FROM Producto WHERE Precio >= :Precio ORDER BY Precio", new ParametroPrecio { Precio = 4 }).Nombre);
 
                 repo.Productos.Borrar(x => x.Precio < 4);
                 Assert.Equal(2, repo.Productos.GetList().Count());
@@ -119,6 +120,10 @@ namespace PrileTia.Tests.DAO
 
                 long total = repo.StoreProcedureNormalParam<long>(typeof(DescTituloMapExcel)).SetSqlExec("CALL sp_contar_categoria(").SetSqlPostExec(")").SetCampoScalar("total").ExecScalar(new ParametroCategoria { Categoria = 1 });
                 Assert.Equal(2L, total);
+                long? nulable = repo.StoreProcedureNormalParam<long?>(typeof(DescTituloMapExcel)).SetSqlExec("CALL sp_contar_categoria(").SetSqlPostExec(")").SetCampoScalar("total").ExecScalar(new ParametroCategoria { Categoria = 1 });
+                Assert.Equal(2L, nulable);
+                var sinEntrada = repo.StoreProcedureNormalParam<ProductoPrecio>().SetSqlExec("SELECT Nombre, Precio FROM Producto WHERE Precio > 4 ORDER BY Precio").ExecList(null);
+                Assert.Equal(new[] { "b", "c" }, sinEntrada.Select(x => x.Nombre));
 
                 string sql = repo.StoreProcedureWithOutputParam<int>(typeof(DescTituloMapExcel)).SetSqlPreExec("DECLARE @Total INT").SetSqlExec("EXEC sp_total").SetSqlPostExec("SELECT @Total Total").GetQuerySql(new ParametroSalida { Id = 3 });
                 Assert.Equal("DECLARE @Total INT  EXEC sp_total  @Id=:Id, @Total=@Total  OUTPUT  SELECT @Total Total", sql);
@@ -185,6 +190,39 @@ namespace PrileTia.Tests.DAO
                 var tabla = repo.EjecutarComandoDataTable("SELECT Nombre, Precio FROM Producto");
                 Assert.Equal("clasico", Assert.Single(tabla.Rows.Cast<System.Data.DataRow>())["Nombre"]);
                 Assert.Equal(9m, tabla.Rows[0]["Precio"]);
+            }
+        }
+
+        [Fact]
+        public void RepositorioPorCadena_UsaSuCadenaYLaSesionSinEstadoGuarda()
+        {
+            using (var repo = new RepositorioPorCadena())
+            {
+                Assert.Equal(7, repo.Session.Connection.ConnectionTimeout);
+                using (var sinEstado = repo.Factory.OpenStatelessSession())
+                {
+                    var productos = new RepositorioNHibernateEntity<Producto>(sinEstado, null);
+                    var p = new Producto { Nombre = "sin estado", Precio = 1 };
+                    productos.InsertarOrActualizar(p);
+                    p.Precio = 2;
+                    productos.InsertarOrActualizar(p);
+                }
+            }
+            Assert.Equal(2m, BaseDatos.Ejecutar("SELECT Precio FROM Producto WHERE Nombre = 'sin estado'"));
+        }
+
+        [Fact]
+        public void GetValorCampo_NumerosConPuntoEnCualquierCultura()
+        {
+            var cultura = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("es-CO");
+            try
+            {
+                Assert.Equal("10.5", RepositoriosExtencion.GetValorCampo(typeof(ParametroPrecio).GetProperty("Precio"), new ParametroPrecio { Precio = 10.5m }));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = cultura;
             }
         }
 

@@ -205,12 +205,12 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             {
                 //EL namespace mas la clase de la clave con el fichero de configuracion
                 string cadena = string.Empty;
-                // The segments are joined with no separator, so "A.B.Repo" is tried as "A", then
-                // "AB", then "ABRepo". The shortest prefix with a matching Name wins, and the loop
+                // The segments are joined with dots, so "A.B.Repo" is tried as "A", then "A.B",
+                // then "A.B.Repo". The shortest prefix with a matching Name wins, and the loop
                 // stops there.
                 foreach (string str in arr)
                 {
-                    cadena += str;
+                    cadena += (cadena.Length > 0 ? "." : string.Empty) + str;
                     // This is reset before each lookup, so a miss on the last prefix leaves it
                     // null and the method throws below.
                     configNH = null;

@@ -183,18 +183,29 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
 
         public void InsertarOrActualizar(List<T> registros)
         {
-            // With a stateless session neither InsertarOrActualizar overload does anything.
+            // With a stateless session each record is inserted or updated by the single-record overload.
             if (session != null)
             {
                 foreach (var registro in registros)
                     session.SaveOrUpdate(registro);
             }
+            else
+                foreach (var registro in registros) InsertarOrActualizar(registro);
         }
 
         public void InsertarOrActualizar(T registro, bool flush= true )
         {
             if (session != null)
                 session.SaveOrUpdate(registro);
+            else
+            {
+                // A stateless session has no SaveOrUpdate: a transient record is inserted, any other updated.
+                var implementador = sessionState.GetSessionImplementation();
+                if (implementador.GetEntityPersister(null, registro).IsTransient(registro, implementador) == true)
+                    sessionState.Insert(registro);
+                else
+                    sessionState.Update(registro);
+            }
         }
 
         //procedimiento que recupera la primera fila que entrega la consulta. 
@@ -206,7 +217,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             // These SQL helpers use only the stateful session; with a stateless repository session
             // returns null, so they need a stateful one.
             var query = session.CreateSQLQuery(sql).SetParameters(parametros).SetResultTransformer(Transformers.AliasToBean(typeof(T)));
-            return query.UniqueResult<T>();
+            return query.List<T>().FirstOrDefault();
         }
 
         public T QueryFirstOrDefault(System.Linq.Expressions.Expression<Func<T, bool>> filtro)

@@ -154,11 +154,10 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
 
         public T QueryFirstOrDefault(string sql, object parametros)
         {
-            // UniqueResult throws when the SQL returns more than one row, so the query must yield
-            // at most one row despite the method name.
+            // The first row, if any.
             var query = _repositorio.Session.CreateSQLQuery(sql).SetParameters(parametros).SetResultTransformer(Transformers.AliasToBean(typeof(T)));
 
-            return query.UniqueResult<T>();
+            return query.List<T>().FirstOrDefault();
         }
 
         public T QueryFirstOrDefault(System.Linq.Expressions.Expression<Func<T, bool>> filtro)

@@ -59,9 +59,12 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
                 }
                 else
                 {
-                    // When a connection string already exists only the current factory is handed
-                    // on, which can be null before OpenFactory has run.
+                    // When a connection string already exists it is handed on with its engine, its
+                    // name and the current factory, which can be null before OpenFactory has run.
                     _managerCnx.factorySession = _factory;
+                    _managerCnx.tipoBd = tipoMotorSQL;
+                    _managerCnx.cnString = connectionString;
+                    _managerCnx.nombreCnx = $"{GetType().Name}_{keyConfiguracion}";
                 }
 
                 _managerCnx.atributoMapping = atributoMap;
@@ -279,9 +282,8 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
 
         public void BeginTransaction()
         {
-            // This uses the field rather than Session, so a session must already be open or a
-            // NullReferenceException follows.
-            _transaccion = _session.BeginTransaction();
+            // Session opens a session when none is open yet.
+            _transaccion = Session.BeginTransaction();
         }
 
         public void RollBackTransaction()
@@ -292,8 +294,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
 
         public void Flush()
         {
-            // Flush also reads the field directly and needs an already opened session.
-            _session.Flush();
+            Session.Flush();
         }
 
         public void CommitTransaction()

@@ -284,15 +284,14 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
             {
                 // tipo de campo fecha en formato yyyyMMdd
                 if (isDate)
-                    params1 = $"'{string.Format("{0:yyyyMMdd HH:mm}", tipoValor.Value)}'";
+                    params1 = $"'{string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:yyyyMMdd HH:mm}", tipoValor.Value)}'";
                 else
                     params1 = $"'{string.Format("{0}", (object)tipoValor.Value).Replace("'", "''")}'";
             }
             else
             {
-                // Numbers use the current culture, so a comma decimal separator would produce an
-                // invalid SQL literal.
-                params1 = string.Format("{0}", tipoValor.Value);
+                // Numbers use the invariant culture, so the decimal separator is always a dot.
+                params1 = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", tipoValor.Value);
             }
             return params1;
         }

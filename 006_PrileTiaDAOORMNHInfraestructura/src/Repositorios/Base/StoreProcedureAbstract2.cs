@@ -48,8 +48,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         /// <param name="parametros">Valores de parametros</param>
         protected void ArmarQuery(Object parametros)
         {
-            // Replaces _query on every call. It stays null when the behavior returns null, for
-            // example for a null input in StoreProcedureNormalBehavior.
+            // Replaces _query on every call.
             _query = TipoStoreProcedure.ArmarQuery(parametros, sqlPreExec, sqlExec, sqlPostExec);
         }
         public IStoreProcedure SetSqlPreExec(string sql)
@@ -128,17 +127,16 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
                 }
             }
 
-            // The IsPrimitive check uses tipoSalida, so int? is not primitive. Nullable types are
-            // only seen as native through the value checks on objSalida, such as DateTime or
-            // decimal.
-            if (tipoSalida.IsPrimitive || objSalida is DateTime || objSalida is decimal || objSalida is string)
+            // The checks use the instantiated value, so a nullable such as int? counts as native
+            // through its underlying type.
+            if (objSalida.GetType().IsPrimitive || objSalida is DateTime || objSalida is decimal || objSalida is string)
             {
                 // This flag is never reset, so once one native execution has run on an instance,
                 // later object executions on it skip the bean transformer.
                 isNativeTsalida = true;
                 bool isTSmall = false;
                 bool isNull = false;
-                var tipoDatoHibernate = tipoSalida.SetTipoDatoHibernate(out isTSmall, out isNull);
+                var tipoDatoHibernate = objSalida.GetType().SetTipoDatoHibernate(out isTSmall, out isNull);
                 if (tipoDatoHibernate != null)
                 {
                     // campoScalar must be set with SetCampoScalar before a native execution. It is

@@ -83,8 +83,9 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
 
                 return query;
             }
-            // With no input object, no query is built and the caller gets null.
-            return null;
+            // With no input object the parts run as they are, with no arguments.
+            query = session.CreateSQLQuery(string.Format("{0} {1} {2}", sqlPreExec, sqlExec, sqlPostExec));
+            return query;
         }
     }
 }
