@@ -88,10 +88,6 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Respositorios
                 if (_transaccion != null)
                     _transaccion.Commit();
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 CloseTran();
