@@ -106,10 +106,8 @@ namespace PrileTia.Utilidades.Generales
         {
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
 
-            StringReader textWriter = new StringReader(data);
-            var objetoDesearilizado = xmlSerializer.Deserialize(textWriter) as T;
-
-            return objetoDesearilizado;
+            StringReader textReader = new StringReader(data);
+            return xmlSerializer.Deserialize(textReader) as T;
         }
     }
 }

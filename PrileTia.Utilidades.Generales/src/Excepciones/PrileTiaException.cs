@@ -131,8 +131,7 @@ namespace PrileTia.Utilidades.Generales.Excepciones
         /// </summary>
         public static Exception ObtenerPrimeraExcepcion(Exception e)
         {
-            Exception retorno = new Exception();
-            retorno = e;
+            Exception retorno = e;
 
             while (retorno.InnerException != null)
             {

@@ -56,8 +56,7 @@ namespace PrileTia.Utilidades.Generales.Extenciones
                                     // "yyyy-MM-dd HH:mm" and parsing back with the current
                                     // culture. For example, 2020-03-05 14:07:59.500 becomes
                                     // 2020-03-05 14:07:00.
-                                    var newDate = Convert.ToDateTime(string.Format("{0:yyyy-MM-dd HH:mm}", val));
-                                    val = newDate;
+                                    val = Convert.ToDateTime(string.Format("{0:yyyy-MM-dd HH:mm}", val));
                                 }
                                 if (val is string)
                                 {

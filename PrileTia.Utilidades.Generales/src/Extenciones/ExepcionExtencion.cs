@@ -10,8 +10,7 @@ namespace PrileTia.Utilidades.Generales.Extenciones
         public static Exception RecuperarExceptionInicial(this Exception ex)
         {
             // Walks to the innermost exception. A null argument throws at the loop.
-            Exception nEx = new Exception();
-            nEx = ex;
+            Exception nEx = ex;
 
             while (nEx.InnerException != null)
             {

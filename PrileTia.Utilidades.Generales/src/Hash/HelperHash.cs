@@ -16,8 +16,7 @@ namespace PrileTia.Utilidades.Generales.Hash
             byte[] inputBytes = new byte[cadena.Length * 2];
 
             Buffer.BlockCopy(cadena.ToCharArray(), 0, inputBytes, 0, inputBytes.Length);
-            string res = Convert.ToBase64String(md5.ComputeHash(inputBytes));
-            return res;
+            return Convert.ToBase64String(md5.ComputeHash(inputBytes));
         }
 
         /// <summary>

@@ -99,9 +99,7 @@ namespace PrileTia.Utilidades.Generales.Seguridad
             }
             else if (!String.IsNullOrEmpty(serial))
             {
-                X509Store certStore = new X509Store();
-
-                certStore = new X509Store(StoreName.My , StoreLocation.CurrentUser);
+                X509Store certStore = new X509Store(StoreName.My , StoreLocation.CurrentUser);
 
                 if (certStore != null)
                 {

@@ -49,15 +49,15 @@ namespace PrileTia.Utilidades.Generales.Seguridad
 
             ICryptoTransform encryptor = _algoritmo.CreateEncryptor();
             byte[] mensajeBytes = Encoding.UTF8.GetBytes(texto);
-            MemoryStream cryptoStream = new MemoryStream();
-            CryptoStream buffer = new CryptoStream(cryptoStream, encryptor, CryptoStreamMode.Write);
+            MemoryStream memoryStream = new MemoryStream();
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
 
-            buffer.Write(mensajeBytes, 0, mensajeBytes.Length);
-            buffer.FlushFinalBlock();
+            cryptoStream.Write(mensajeBytes, 0, mensajeBytes.Length);
+            cryptoStream.FlushFinalBlock();
+            memoryStream.Close();
             cryptoStream.Close();
-            buffer.Close();
 
-            return Convert.ToBase64String(cryptoStream.ToArray());
+            return Convert.ToBase64String(memoryStream.ToArray());
         }
 
         public byte[] EncriptarByte(byte[] textoPlano)
@@ -65,28 +65,27 @@ namespace PrileTia.Utilidades.Generales.Seguridad
             configurarIV();
 
             ICryptoTransform encryptor = _algoritmo.CreateEncryptor();
-            MemoryStream cryptoStream = new MemoryStream();
-            CryptoStream buffer = new CryptoStream(cryptoStream, encryptor, CryptoStreamMode.Write);
+            MemoryStream memoryStream = new MemoryStream();
+            CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
 
-            buffer.Write(textoPlano, 0, textoPlano.Length);
-            buffer.FlushFinalBlock();
+            cryptoStream.Write(textoPlano, 0, textoPlano.Length);
+            cryptoStream.FlushFinalBlock();
+            memoryStream.Close();
             cryptoStream.Close();
-            buffer.Close();
 
-            return cryptoStream.ToArray();
+            return memoryStream.ToArray();
         }
 
-        public byte[] DesencriptarByte(byte[] textoPlano)
+        public byte[] DesencriptarByte(byte[] mensajeEncriptado)
         {
-            if (textoPlano != null && textoPlano.Length > 0)
+            if (mensajeEncriptado != null && mensajeEncriptado.Length > 0)
             {
                 configurarIV();
 
-                byte[] data = textoPlano;
-                byte[] bufferMensaje = new byte[data.Length];
+                byte[] bufferMensaje = new byte[mensajeEncriptado.Length];
 
                 ICryptoTransform descryp = _algoritmo.CreateDecryptor();
-                MemoryStream msDescifrar = new MemoryStream(data);
+                MemoryStream msDescifrar = new MemoryStream(mensajeEncriptado);
                 CryptoStream csStream = new CryptoStream(msDescifrar, descryp, CryptoStreamMode.Read);
 
                 var can = csStream.Read(bufferMensaje, 0, bufferMensaje.Length);
