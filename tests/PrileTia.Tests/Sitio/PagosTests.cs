@@ -142,7 +142,7 @@ namespace PrileTia.Tests.Sitio
             await Sitio.Post("Administrator/UpdateUser", usuario, admin);
             Assert.Equal(HttpStatusCode.Unauthorized, (await Sitio.Post("api/pms/PaymentMethodsParams", null, token)).StatusCode);
 
-            string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../003_PrileTiaWebPaymentsServer/App_Data/log/site.log"));
+            string log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../PrileTia.Web.PaymentsServer/App_Data/log/site.log"));
             Assert.Contains("api/pms/PaymentMethodsParams", log);
             Assert.Contains("Response.:-->{\"success\":true,\"paymentMethodList\"", log);
         }
