@@ -36,9 +36,9 @@ namespace PrileTia.Web.PaymentsServer.Controllers
             Stream stream = PrileTia.Web.PaymentsServer.Helpers.Helper.GetStreamFromString(data);
             var settings = new XmlReaderSettings();
             settings.ValidationType = ValidationType.None;
-            var mylXmlReader = XmlReader.Create(stream, settings);
+            var xmlReader = XmlReader.Create(stream, settings);
             XmlSerializer serializer = new XmlSerializer(typeof (KushkiData));
-            var dtr = (KushkiData)serializer.Deserialize(mylXmlReader);
+            var dtr = (KushkiData)serializer.Deserialize(xmlReader);
             Session.Add("dtr", dtr);
 
             KushkiDataPayment paymentModel = new KushkiDataPayment
@@ -78,7 +78,6 @@ namespace PrileTia.Web.PaymentsServer.Controllers
         {
             try
             {
-                string privateKey = System.Configuration.ConfigurationManager.AppSettings["KushkiPrivateMerchantId"];
                 var dtr = (KushkiData)Session["dtr"];
                 var kushkiToken = Request.Form["kushkiToken"];
 
@@ -133,8 +132,6 @@ namespace PrileTia.Web.PaymentsServer.Controllers
         {
             try
             {
-                string privateKey = System.Configuration.ConfigurationManager.AppSettings["KushkiPrivateMerchantId"];
-
                 var dtr = (KushkiData)Session["dtr"];
                 var kushkiToken = Request.Form["kushkiToken"];
                 dtr.token = kushkiToken;

@@ -43,26 +43,22 @@ namespace PrileTia.Web.PaymentsServer.Controllers
                 {
                     if (User.IsInRole("rol-pse-ach"))
                     {
-                        var PSE_ACH = new PaymentMethodAllowed {idPaymentMethod = PMA.Count + 1, typePaymentMethod = TypePaymentMethod.Electronico, paymentMethod = PaymentMethod.ACH, allow = true, requireUrlConfirmation = true, byteImage = ConfigurationManager.AppSettings["btnAchImg"]};
-                        PMA.Add(PSE_ACH);
+                        PMA.Add(new PaymentMethodAllowed {idPaymentMethod = PMA.Count + 1, typePaymentMethod = TypePaymentMethod.Electronico, paymentMethod = PaymentMethod.ACH, allow = true, requireUrlConfirmation = true, byteImage = ConfigurationManager.AppSettings["btnAchImg"]});
                     }
                     if (User.IsInRole("rol-pse-kushki"))
                     {
-                        var PSE_KUSHKI = new PaymentMethodAllowed { idPaymentMethod = PMA.Count + 1, typePaymentMethod = TypePaymentMethod.Electronico, paymentMethod = PaymentMethod.KUSHKI, allow = true, requireUrlConfirmation = true, byteImage = ConfigurationManager.AppSettings["btnPseKushkiImg"] };
-                        PMA.Add(PSE_KUSHKI);
+                        PMA.Add(new PaymentMethodAllowed { idPaymentMethod = PMA.Count + 1, typePaymentMethod = TypePaymentMethod.Electronico, paymentMethod = PaymentMethod.KUSHKI, allow = true, requireUrlConfirmation = true, byteImage = ConfigurationManager.AppSettings["btnPseKushkiImg"] });
                     }
                 }
                 if (User.IsInRole("rol-recaudos-tc"))
                 {
                     if (User.IsInRole("rol-tc-pago"))
                     {
-                        var TC_PAGO = new PaymentMethodAllowed { idPaymentMethod = PMA.Count + 1, typePaymentMethod = TypePaymentMethod.TarjetaCredito, paymentMethod = PaymentMethod.PAGO, allow = true, requireUrlConfirmation = false, byteImage = ConfigurationManager.AppSettings["btnPagoImg"] };
-                        PMA.Add(TC_PAGO);
+                        PMA.Add(new PaymentMethodAllowed { idPaymentMethod = PMA.Count + 1, typePaymentMethod = TypePaymentMethod.TarjetaCredito, paymentMethod = PaymentMethod.PAGO, allow = true, requireUrlConfirmation = false, byteImage = ConfigurationManager.AppSettings["btnPagoImg"] });
                     }
                     if (User.IsInRole("rol-tc-kushki"))
                     {
-                        var TC_KUSHKI = new PaymentMethodAllowed { idPaymentMethod = PMA.Count + 1, typePaymentMethod = TypePaymentMethod.TarjetaCredito, paymentMethod = PaymentMethod.KUSHKI, allow = true, requireUrlConfirmation = true, byteImage = ConfigurationManager.AppSettings["btnTcKushkiImg"] };
-                        PMA.Add(TC_KUSHKI);
+                        PMA.Add(new PaymentMethodAllowed { idPaymentMethod = PMA.Count + 1, typePaymentMethod = TypePaymentMethod.TarjetaCredito, paymentMethod = PaymentMethod.KUSHKI, allow = true, requireUrlConfirmation = true, byteImage = ConfigurationManager.AppSettings["btnTcKushkiImg"] });
                     }
                 }
 
@@ -242,7 +238,7 @@ namespace PrileTia.Web.PaymentsServer.Controllers
 
 				PaymentConfirmResponse paymentConfirmResponse = null;
 
-				if (paymentResponse.paymentStatus.cod_estado != 7)
+				if (paymentResponse.paymentStatus.cod_estado != PaymentResponse.Pendiente)
 				{
 					paymentConfirmResponse = new PaymentConfirmResponse
 					{

@@ -100,10 +100,10 @@ namespace PrileTia.Web.PaymentsServer.Helpers
         {
             var client = new RestClient(ConfigurationManager.AppSettings["KushkiProcessTcPayment"]);           
             var request = new RestRequest(Method.POST);
-            var kuskhiRequest = new KushkiTcDataRequest(dataRequest);
-            kuskhiRequest.Months = Months;
-            kuskhiRequest.Token = token;
-            string body = Newtonsoft.Json.JsonConvert.SerializeObject(kuskhiRequest);            
+            var kushkiRequest = new KushkiTcDataRequest(dataRequest);
+            kushkiRequest.Months = Months;
+            kushkiRequest.Token = token;
+            string body = Newtonsoft.Json.JsonConvert.SerializeObject(kushkiRequest);            
             request.AddHeader("content-type", "application/json");
             request.AddHeader("Private-Merchant-Id", ConfigurationManager.AppSettings["KushkiPrivateMerchantId"]);
             
@@ -210,8 +210,8 @@ namespace PrileTia.Web.PaymentsServer.Helpers
 
             var client = new RestClient(ConfigurationManager.AppSettings["KushkiProcessPsePayment"]);            
             var request = new RestRequest(Method.POST);
-            var kuskhiRequest = new KushkiPseDataRequest(dataRequest);
-            string body = Newtonsoft.Json.JsonConvert.SerializeObject(kuskhiRequest);            
+            var kushkiRequest = new KushkiPseDataRequest(dataRequest);
+            string body = Newtonsoft.Json.JsonConvert.SerializeObject(kushkiRequest);            
             request.AddHeader("content-type", "application/json");
             request.AddHeader("Private-Merchant-Id", ConfigurationManager.AppSettings["KushkiPrivateMerchantId"]);
             
@@ -243,8 +243,7 @@ namespace PrileTia.Web.PaymentsServer.Helpers
             request.AddHeader("content-type", "application/json");
             request.AddHeader("Public-Merchant-Id", ConfigurationManager.AppSettings["KushkiPublicMerchantId"]);
             IRestResponse response = client.Execute(request);
-            List<KushkiBankModel> bankList = Newtonsoft.Json.JsonConvert.DeserializeObject<List<KushkiBankModel>>(response.Content);
-            return bankList;
+            return Newtonsoft.Json.JsonConvert.DeserializeObject<List<KushkiBankModel>>(response.Content);
         }
 
         public string getStatusResult(string token)
@@ -263,8 +262,7 @@ namespace PrileTia.Web.PaymentsServer.Helpers
 
         public KushkiDataResponseDTO GetKushkiDataResponseDTO(string token)
         {
-            KushkiDataResponseDTO dr = GetService().GetKushkiDataResponseDTOByToken(token);
-            return dr;
+            return GetService().GetKushkiDataResponseDTOByToken(token);
         }
 
 
@@ -280,7 +278,7 @@ namespace PrileTia.Web.PaymentsServer.Helpers
             // The response row is updated before the notice is built, so the notice reflects the
             // new state.
             srv.UpdateKushkiDataResponseDTO(kdr);
-            string urlSave = confirm == true ? drequest.urlConfirm : drequest.urlResponse;
+            string urlSave = confirm ? drequest.urlConfirm : drequest.urlResponse;
             KushkiServiceResponse sr = new KushkiServiceResponse();
             sr.idRecaudo = kdr.idRecaudo;
             sr.status = kdr.status;
