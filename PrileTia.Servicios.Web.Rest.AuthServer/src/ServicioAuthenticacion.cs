@@ -63,9 +63,9 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer
         #endregion
 
         #region Metodos Públicos
-        public User FindUserName(string v)
+        public User FindUserName(string userName)
         {
-            var user = _manager_user.FindByName(v);
+            var user = _manager_user.FindByName(userName);
             return user != null && user.LockoutEnabled == 0 ? user : null;
         }
 

@@ -5,9 +5,9 @@ using PrileTia.Servicios.Web.Rest.AuthServer.DTOs.Attributos;
 namespace PrileTia.Servicios.Web.Rest.AuthServer.DAO.Mapping
 {
     [AttrMappingAuthDtos]
-    public class AuthorizationCodeaMapping : ClassMap<AuthorizationCode>
+    public class AuthorizationCodeMapping : ClassMap<AuthorizationCode>
     {
-        public AuthorizationCodeaMapping()
+        public AuthorizationCodeMapping()
         {
             Table("AuthorizationCodes");
             // The id is assigned by the caller; NHibernate will not generate it.
