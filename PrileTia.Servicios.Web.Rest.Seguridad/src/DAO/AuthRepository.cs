@@ -50,8 +50,7 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.DAO
 
         public static AuthContext CreateContext()
         {
-            AuthContext _ctxT = new AuthContext();
-            return _ctxT;
+            return new AuthContext();
         }
 
         public static UserManager<ApplicationUser> CreateUserManager(IdentityFactoryOptions<UserManager<ApplicationUser>> options, AuthContext contexto)
@@ -173,13 +172,11 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.DAO
 
         public ApplicationUser FindUserName(string userName)
         {
-            var user = _userManager.FindByName(userName);
-            return user;
+            return _userManager.FindByName(userName);
         }
         public async Task<ApplicationUser> FindUser(string userName, string password)
         {
-            ApplicationUser user = await _userManager.FindAsync(userName, password);
-            return user;
+            return await _userManager.FindAsync(userName, password);
         }
 
         /// <summary>

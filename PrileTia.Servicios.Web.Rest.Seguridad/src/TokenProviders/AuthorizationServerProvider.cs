@@ -48,16 +48,16 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.TokenProviders
             ctrlTkMsg += DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "; Iniciando Validación" + '\n';
             string clientId = string.Empty;
             string clientSecret = string.Empty;
-            string gt = context.Parameters["grant_type"];
+            string grantType = context.Parameters["grant_type"];
             if (!context.TryGetBasicCredentials(out clientId, out clientSecret))
             {
                 context.TryGetFormCredentials(out clientId, out clientSecret);
             }
 
-            string username = context.Parameters["UserName"]?.ToString() ?? string.Empty;
-            string passcode = context.Parameters["Password"]?.ToString() ?? string.Empty;
+            string username = context.Parameters["UserName"] ?? string.Empty;
+            string passcode = context.Parameters["Password"] ?? string.Empty;
 
-            if (gt == "password" || gt == "refresh_token" || gt == "authorization_code")
+            if (grantType == "password" || grantType == "refresh_token" || grantType == "authorization_code")
             { 
                 if (context.ClientId == null)
                 {
@@ -65,7 +65,7 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.TokenProviders
                     return;
                 }
             }
-            if (gt == "password" || gt == "authorization_code")
+            if (grantType == "password" || grantType == "authorization_code")
             {
                 if (string.IsNullOrEmpty(clientSecret))
                 {
@@ -80,7 +80,7 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.TokenProviders
             var serviceAuth = Base.ConfiguracionServerAuth.Container.Resolve<ServicioAuthenticacion>();
             ctrlTkMsg += DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "; Servicio de Autenticacion Obtenido" + '\n';
             AppClient appClient = null;
-            if (gt == "password")
+            if (grantType == "password")
             {
                 if (String.IsNullOrEmpty(username))
                 {
@@ -95,18 +95,18 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.TokenProviders
 
                 appClient = serviceAuth.FindAppClient(context.ClientId, clientSecret, username);
             }
-            else if (gt == "authorization_code")
+            else if (grantType == "authorization_code")
             {
                 appClient = serviceAuth.FindAppClient(clientId, clientSecret);
             }
-            else if (gt == "refresh_token")
+            else if (grantType == "refresh_token")
             {
                 appClient = serviceAuth.FindAppClient(clientId);
             }
 
             ctrlTkMsg += DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "; Validando IdCliente" + '\n';
             /* Validamos que el id del cliente exista */
-            var valResult = new ValidarIdClientRequest(gt,clientId, appClient, context.Parameters["redirect_uri"]?.ToString() ?? string.Empty, context.Parameters["state"]?.ToString() ?? string.Empty).Validar();
+            var valResult = new ValidarIdClientRequest(grantType,clientId, appClient, context.Parameters["redirect_uri"] ?? string.Empty, context.Parameters["state"] ?? string.Empty).Validar();
 
             if (!valResult.procesadoExitoso)
             {
@@ -116,9 +116,9 @@ namespace PrileTia.Servicios.Web.Rest.Seguridad.TokenProviders
             ctrlTkMsg += DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "; IdCliente Validado" + '\n';
 
             ctrlTkMsg += DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "; Iniciando Seteo de Contexto" + '\n';
-            context.OwinContext.Set<string>("state_code", context.Parameters["state"]?.ToString() ?? string.Empty);
+            context.OwinContext.Set<string>("state_code", context.Parameters["state"] ?? string.Empty);
             context.OwinContext.Set<AppClient>("appClient", appClient);
-            context.OwinContext.Set<string>("grantType", gt);
+            context.OwinContext.Set<string>("grantType", grantType);
 
             ctrlTkMsg += DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "; Seteo de Contexto Terminado" + '\n';
             if (!String.IsNullOrWhiteSpace(username))
