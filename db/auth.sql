@@ -1,4 +1,4 @@
--- Tables of the auth service (004) on MariaDB, as its FluentNHibernate mappings name them.
+-- Tables of the auth service on MariaDB, as its FluentNHibernate mappings name them.
 CREATE TABLE IF NOT EXISTS Clients (
   Id VARCHAR(128) PRIMARY KEY,
   Name VARCHAR(100) NOT NULL,
