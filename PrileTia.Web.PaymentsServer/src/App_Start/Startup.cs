@@ -5,7 +5,7 @@ namespace PrileTia.Web.PaymentsServer
 {
     /// <summary>
     /// OWIN start of the site (appSettings "owin:AppStartup"): the OAuth server, bearer
-    /// authentication and CORS of 005.
+    /// authentication and CORS of the security library (ConfiguracionServerAuth).
     /// </summary>
     public class Startup
     {

@@ -57,7 +57,7 @@ namespace PrileTia.Tests.DAO
         public decimal Precio { get; set; }
     }
 
-    /// <summary>A repository as 004 writes them: over RepositorioNHibernate2 with its own factory key.</summary>
+    /// <summary>A repository as the auth service writes them: over RepositorioNHibernate2 with its own factory key.</summary>
     public class RepositorioPruebas : RepositorioNHibernate2
     {
         public RepositorioPruebas(string clave = "Pruebas")

@@ -23,7 +23,7 @@ namespace PrileTia.Tests.Seguridad
         }
     }
 
-    /// <summary>005's MVC SessionAuthorizeAttribute through MVC's authorization filters, against MariaDB.</summary>
+    /// <summary>The security library's MVC SessionAuthorizeAttribute through MVC's authorization filters, against MariaDB.</summary>
     [Collection("BD")]
     public class MvcTests : IDisposable
     {

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace PrileTia.Tests.Seguridad
 {
-    /// <summary>Requests through 005's own OWIN set-up, against MariaDB.</summary>
+    /// <summary>Requests through the security library's own OWIN set-up, against MariaDB.</summary>
     [Collection("BD")]
     public class OAuthTests
     {
