@@ -103,9 +103,9 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
     /// Adds typed execution, where Tout is either a simple value read from the campoScalar column
     /// or an object filled from the output-attributed columns.
     /// </summary>
-    public abstract class StoreProcedureAbstrac<Tout> : StoreProcedureAbstract, IStoreProcedure<Tout>
+    public abstract class StoreProcedureAbstract<Tout> : StoreProcedureAbstract, IStoreProcedure<Tout>
     {
-        public StoreProcedureAbstrac(IStoreProcedureBehavior pTipoStoreProcedure, ISession session, Type attrParametrosIn = null, Type attrParametrosOut = null) : base(pTipoStoreProcedure, session, attrParametrosIn, attrParametrosOut) { }
+        public StoreProcedureAbstract(IStoreProcedureBehavior pTipoStoreProcedure, ISession session, Type attrParametrosIn = null, Type attrParametrosOut = null) : base(pTipoStoreProcedure, session, attrParametrosIn, attrParametrosOut) { }
 
         protected void ArmarSalidaQuery(Type tipoSalida)
         {
@@ -185,8 +185,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
                 // Object results are mapped by alias to the Tout properties. Native results come
                 // straight from the single scalar.
                 if (!isNativeTsalida) _query.SetResultTransformer(Transformers.AliasToBean<Tout>());
-                Tout result = _query.UniqueResult<Tout>();
-                return result;
+                return _query.UniqueResult<Tout>();
             }
             catch (Exception ex)
             {
@@ -233,7 +232,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         }
     }
 
-    public class StoreProcedureManager<Tout> : StoreProcedureAbstrac<Tout> {
+    public class StoreProcedureManager<Tout> : StoreProcedureAbstract<Tout> {
         public StoreProcedureManager(IStoreProcedureBehavior pTipoStoreProcedure, ISession session, Type attrParametrosIn = null, Type attrParametrosOut = null) : base(pTipoStoreProcedure, session, attrParametrosIn, attrParametrosOut) { }
     }
 
