@@ -7,8 +7,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using static PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base.RepositoriosExtencion;
 
-namespace PrileTia.DAO.
-    ORM.NH.Infraestructura.Servicios
+namespace PrileTia.DAO.ORM.NH.Infraestructura.Servicios
 {
     public class ServicioBase : ServicioAbstract
     {

@@ -149,8 +149,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.ConfigMappingORM
         /// <returns>Factory de NHibernate ya sea nueva o de cache</returns>
         public ISessionFactory CreateSessionHibernateFactory(ISessionFactoryManagerItem item)
         {
-            var result = GetFromCache(item);
-            return result;
+            return GetFromCache(item);
         }
     }
 }

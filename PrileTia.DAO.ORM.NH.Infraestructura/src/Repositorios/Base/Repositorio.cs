@@ -200,8 +200,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         {
             IDbCommand command = ConfigurarComando(ssql);
             // The command is not disposed, and the caller owns the reader and must close it.
-            IDataReader reader = command.ExecuteReader();
-            return reader;
+            return command.ExecuteReader();
         }
 
 

@@ -227,8 +227,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
 
         public IEnumerable<T> GetList(string sql, object parametros)
         {
-            var lista = session.CreateSQLQuery(sql).SetParameters(parametros).SetResultTransformer(Transformers.AliasToBean(typeof(T))).List<T>();
-            return lista;
+            return session.CreateSQLQuery(sql).SetParameters(parametros).SetResultTransformer(Transformers.AliasToBean(typeof(T))).List<T>();
         }
 
         public void Actualizar(string sql, T parametros)

@@ -169,8 +169,7 @@ namespace PrileTia.DAO.ORM.NH.Infraestructura.Repositorios.Base
         {
             // AliasToBean matches column aliases to T's property names, so every selected column
             // needs an alias equal to a property.
-            var lista = _repositorio.Session.CreateSQLQuery(sql).SetParameters(parametros).SetResultTransformer(Transformers.AliasToBean(typeof(T))).List<T>();
-            return lista;
+            return _repositorio.Session.CreateSQLQuery(sql).SetParameters(parametros).SetResultTransformer(Transformers.AliasToBean(typeof(T))).List<T>();
         }
 
         public void Actualizar(string sql, T parametros)
