@@ -151,7 +151,7 @@ namespace PrileTia.Servicios.Web.Rest.AuthServer.AspIdentity.Store
 
             return Task.Run(async () =>
                 {
-                    User usuario = _cnx.Usuarios.GetById((object)userId);
+                    User usuario = _cnx.Usuarios.GetById(userId);
                     if (usuario != null)
                     {
                         // Roles and ClientId are filled in on every load, so callers see a user
